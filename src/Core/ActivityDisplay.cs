@@ -1,0 +1,8 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    public enum ActivityDisplay
+    {
+        Description = 0,
+        ActivityCode = 1
+	}
+}

@@ -1,0 +1,9 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    public enum BookingDisplay
+    {
+        Activity,
+        Customer
+
+    }
+}

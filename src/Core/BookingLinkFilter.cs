@@ -1,0 +1,8 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    public enum BookingLinkFilter
+    {
+        All = 0,
+        Linked = 1
+    }
+}
