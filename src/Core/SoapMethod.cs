@@ -1,0 +1,79 @@
+using System.ComponentModel;
+
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    /// <summary>
+    /// Web service methods; the description is the path appended to the shop URL.
+    /// </summary>
+    public enum SoapMethod
+    {
+        [Description("Service/WsdlVersion")]
+        GetCurrentWsdlVerion,
+        [Description("Service/Configurations")]
+        GetConfigurations,
+        [Description("Employee/Login")]
+        LoginUser,
+        [Description("Employee/Logout")]
+        EmployeeLogout,
+        [Description("Employee/ChangePassword")]
+        ChangePassword,
+        [Description("Employee/DeviceDetails")]
+        SaveDeviceDetails,
+        [Description("Employee/NotificationSettings")]
+        GetNotificationSettings,
+        [Description("Employee/SaveNotificationSettings")]
+        SaveNotificationSettings,
+        [Description("Employee/PlaceSettings")]
+        GetPlaceSettings,
+        [Description("Employee/SavePlaceSettings")]
+        SavePlaceSettings,
+        [Description("Employee/Notifications")]
+        GetEmployeeNotifications,
+        [Description("Employee/List")]
+        GetEmployees,
+        [Description("Employee/Skills")]
+        GetEmployeeSkills,
+        [Description("Task/WorkTypes")]
+        GetWorkTypes,
+        [Description("Task/Languages")]
+        GetLanguage,
+        [Description("Task/List")]
+        GetTaskList,
+        [Description("Task/Status")]
+        SaveTaskStatus,
+        [Description("Task/Save")]
+        SaveEmployeeTask,
+        [Description("Task/Delete")]
+        DeleteTask,
+        [Description("Task/Assign")]
+        AssignEmployee,
+        [Description("Task/Comments")]
+        GetTaskComments,
+        [Description("Task/SaveComment")]
+        SaveTaskComment,
+        [Description("Infrastructure/List")]
+        GetInfrastructureList,
+        [Description("Infrastructure/Locations")]
+        GetLocations,
+        [Description("Booking/List")]
+        GetBookingList,
+        [Description("Booking/Detail")]
+        GetBookingDetail,
+        [Description("Booking/Comments")]
+        GetBookingComments,
+        [Description("Booking/SaveComment")]
+        SaveBookingComment,
+        [Description("Booking/Participants")]
+        UpdateBookingParticipant,
+        [Description("Rental/Detail")]
+        GetRentalDetail,
+        [Description("Activity/Find")]
+        FindActivity,
+        [Description("Activity/Participants")]
+        GetParticpantList,
+        [Description("Activity/ParticipantPresence")]
+        UpdateParticipantPresence,
+        [Description("Activity/Card")]
+        GetCard
+    }
+}
