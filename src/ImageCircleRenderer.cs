@@ -6,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
+[assembly: ExportRenderer(typeof(BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer.ImageCircle), typeof(ImageCircleRenderer))]
+
 
 namespace BELLERA.BRIRITRO.TaskFlow
 {

@@ -3,6 +3,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum ActivityDisplay
     {
         Description = 0,
-        ActivityCode = 1
+        ActivityCode = 1,
+        ActivityDesc = Description,
+        All = Description,
+        Timeline = Description
 	}
 }

@@ -3,7 +3,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum BookingDisplay
     {
         Activity,
-        Customer
+        Customer,
+        All = Activity
 
     }
 }

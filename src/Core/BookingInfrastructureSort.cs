@@ -3,6 +3,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum BookingInfrastructureSort
     {
         Ascending,
-        Descedning
+        Descedning,
+        None = Ascending
     }
 }

@@ -3,6 +3,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum BookingLinkFilter
     {
         All = 0,
-        Linked = 1
+        Linked = 1,
+        None = All
     }
 }

@@ -3,6 +3,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum BookingTimeSort
     {
         Newest,
-        Oldest
+        Oldest,
+        None = Newest,
+        Ascending = Newest
     }
 }

@@ -10,7 +10,7 @@ using Android.Content.PM;
 using Android.Telephony;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
-using BELLERA.BRIRITRO.TaskFlow.DataAccess.Common;
+using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Common;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Booking;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Infrastructure;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task;
@@ -29,10 +29,38 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
         /// </summary>
         /// <param name="description"></param>
         /// <param name="timeSpan"></param>
-        public static void ShowToast(string description, int timeSpan) {
+        public static void ShowToast(string description, int timeSpan = 2) {
             // The empty action gives the toast a tap handler that does nothing. The duration is in
             // seconds.
             UserDialogs.Instance.Toast(new ToastConfig(description).SetDuration(TimeSpan.FromSeconds(timeSpan)).SetAction(action => { }));
+        }
+
+        /// <summary>
+        /// Show Toast for the given duration
+        /// </summary>
+        public static void ShowToast(string description, ToastNotifyDuration duration) {
+            ShowToast(description, (int)duration);
+        }
+
+        /// <summary>
+        /// Show Toast of the given kind, for the short duration
+        /// </summary>
+        public static void ShowToast(string description, ToastAs toastAs) {
+            ShowToast(description, (int)ToastDuration.Short);
+        }
+
+        /// <summary>
+        /// Show Toast of the given notification type, for the short duration
+        /// </summary>
+        public static void ShowToast(string description, Plugin.Toasts.ToastNotificationType notificationType) {
+            ShowToast(description, (int)ToastDuration.Short);
+        }
+
+        /// <summary>
+        /// Show Toast at the given position, for the short duration
+        /// </summary>
+        public static void ShowToast(string description, ToastPosition position) {
+            UserDialogs.Instance.Toast(new ToastConfig(description).SetDuration(TimeSpan.FromSeconds((int)ToastDuration.Short)).SetPosition(position).SetAction(action => { }));
         }
 
         /// <summary>
@@ -80,12 +108,12 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
         /// <param name="language">Language.</param>
         public static void SetLanguage(string language) {
             if (string.IsNullOrWhiteSpace(language)) {
-                language = DataAccess.Common.Language.English.ToString();
+                language = Language.English.ToString();
             }
 
             // An empty language falls back to English. The parse is case sensitive and throws for
             // names outside the Language enum.
-            AppResource.Culture = CultureInfo.CreateSpecificCulture(((DataAccess.Common.Language)Enum.Parse(typeof(DataAccess.Common.Language), language)).GetDescription());
+            AppResource.Culture = CultureInfo.CreateSpecificCulture(((Language)Enum.Parse(typeof(Language), language)).GetDescription());
         }
 
 

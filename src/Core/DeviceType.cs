@@ -3,6 +3,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     public enum DeviceType
     {
         Android,
-        IOS
+        IOS,
+        ANDROID = Android,
+        iOS = IOS,
+        Ios = IOS
     }
 }

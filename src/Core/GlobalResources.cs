@@ -49,6 +49,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         public const string LANGUAGE = "LANGUAGE";
         public const string HOMESCREEN = "HOMESCREEN";
         public const string HOMEPAGE = "HOMEPAGE";
+        public const string TASKS = "TASKS";
+        public const string BOOKINGS = "BOOKINGS";
+        public const string ACTIVITIES = "ACTIVITIES";
         public const string IS_FIRST_TIME = "ISFIRSTTIME";
 
         //Save filter States
@@ -65,6 +68,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         public const string ACTIVITY_LINK_FILTER = "ActivityLinkFilter";
         public const string SHOW_BOOKING = "ShowBooking";
         public const string SHOW_ACTIVITIES = "SHOW_ACTIVITIES";
+        public const string ShowBooking = SHOW_BOOKING;
 
         //Notification Filter State
 
@@ -73,6 +77,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         public const string TASK_COMMENT_NOTI = "TaskCommentNoti";
         public const string BOOKING_NOTI = "BookingNoti";
         public const string BOOKING_COMMENT_NOTI = "BookingCommentNoti";
+        public const string TaskNoti = TASK_NOTI;
+        public const string TaskCommentNoti = TASK_COMMENT_NOTI;
+        public const string BookingNoti = BOOKING_NOTI;
+        public const string BookingCommentNoti = BOOKING_COMMENT_NOTI;
 
 
         //Master Datas
@@ -93,6 +101,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         public const string AUTO_LOGIN = "AutoLogin";
         public const string LOGIN_DATA = "LoginData";
         public const string TRACING_FILE_PATH = "TracingFilePath";
+        public const string AppTracing = APP_TRACING;
+        public const string TracingFilePath = TRACING_FILE_PATH;
         public const string OPTIONAL_BOOKING = "OptionalBooking";
         public const string USER_TYPE = "UserType";
         public const string APP_VERSION = "AppVersion";

@@ -34,7 +34,7 @@ using ZXing.Mobile;
 
 namespace BELLERA.BRIRITRO.TaskFlow.Droid
 {
-    [Activity(Label = "TaskFlow", Icon = "@drawable/ic_launcher", RoundIcon = "@drawable/ic_round_launcher", MainLauncher = false, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize, Theme = "@style/MyTheme")]
+    [Activity(Label = "TaskFlow", Icon = "@drawable/ic_launcher", RoundIcon = "@drawable/ic_round_launcher", MainLauncher = true, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize, Theme = "@style/MyTheme")]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         bool _isReturnFromSettings = false;

@@ -3,7 +3,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
-using BELLERA.BRIRITRO.TaskFlow.UI.View.App;
+using BELLERA.BRIRITRO.TaskFlow.UI.View;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using HttpMethod = BELLERA.BRIRITRO.TaskFlow.Core.HttpMethod;
 
@@ -51,7 +51,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager
         /// <param name="apiMethod">Api method</param>
         /// <param name="jsonObject">Request object</param>
         /// <returns>Data Response</returns>
-        public T HttpRequest<T>(SoapMethod apiMethod, object jsonObject, HttpMethod httpMethod, string entityId = null)
+        public T HttpRequest<T>(SoapMethod apiMethod, object jsonObject = null, HttpMethod httpMethod = HttpMethod.GET, string entityId = null)
         {
             try
             {
@@ -96,8 +96,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager
                 // Content is built for every method but only POST and PUT send it.
                 StringContent httpContent = new StringContent(serializedData, Encoding.UTF8, "application/json");
                 Logger.Log("Req call : " + serializedData);
-                if (EventLogManager.IsStartTracingEvents)
-                    EventLogManager.AddLog(TracingEvent.SERVICE_CALL_START, apiMethod.GetDescription().Replace("/", string.Empty));
+                if (App.EventLogManager.IsStartTracingEvents)
+                    App.EventLogManager.AddLog(TracingEvent.SERVICE_CALL_START, apiMethod.GetDescription().Replace("/", string.Empty));
 
                 HttpResponseMessage httpResponse = null;
                 // Blocks on .Result, so calling this on the UI thread freezes it for up to the
@@ -122,8 +122,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager
                     // not fail deserialization.
                     var settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, MissingMemberHandling = MissingMemberHandling.Ignore };
                     Logger.Log("Res call : " + response);
-                    if (EventLogManager.IsStartTracingEvents)
-                        EventLogManager.AddLog(TracingEvent.SERVICE_CALL_END, apiMethod.GetDescription());
+                    if (App.EventLogManager.IsStartTracingEvents)
+                        App.EventLogManager.AddLog(TracingEvent.SERVICE_CALL_END, apiMethod.GetDescription());
                     return JsonConvert.DeserializeObject<T>(response, settings);
                 }
                 else
@@ -136,8 +136,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager
             catch (Exception ex)
             {
                 Logger.Log("Error in HttpPostRequest : ", ex);
-                if (EventLogManager.IsStartTracingEvents)
-                    EventLogManager.AddLog(TracingEvent.SERVICE_CALL_ERROR, ex.Message);
+                if (App.EventLogManager.IsStartTracingEvents)
+                    App.EventLogManager.AddLog(TracingEvent.SERVICE_CALL_ERROR, ex.Message);
                 return default(T);
             }
         }

@@ -4,6 +4,8 @@ using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics.AnalyticsDroid))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics
 {
     public class AnalyticsDroid : IAnalyticsService

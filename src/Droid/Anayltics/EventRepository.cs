@@ -16,6 +16,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics.EventRepository))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics
 {
     public class EventRepository : IFireStoreRepository<FireStoreDocument>

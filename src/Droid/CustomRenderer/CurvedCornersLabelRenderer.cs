@@ -6,6 +6,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CurvedCornersLabel), typeof(BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer.CurvedCornersLabelRenderer))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
 {
     public class CurvedCornersLabelRenderer : LabelRenderer

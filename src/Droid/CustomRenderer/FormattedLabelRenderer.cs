@@ -9,6 +9,8 @@ using Xamarin.Forms;
 using System.ComponentModel;
 using Label = Xamarin.Forms.Label;
 
+[assembly: ExportRenderer(typeof(Label), typeof(BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer.FormattedLabelRenderer))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
 {
     public class FormattedLabelRenderer : SimpleLabelRenderer

@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using LabelExtRenderer = BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer.LabelExtRenderer;
 
+[assembly: ExportRenderer(typeof(LabelExt), typeof(LabelExtRenderer))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
 {
     class LabelExtRenderer : LabelRenderer

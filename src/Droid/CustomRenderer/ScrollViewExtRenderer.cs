@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ScrollViewExtRenderer = BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer.ScrollViewExtRenderer;
 
+[assembly: ExportRenderer(typeof(ScrollViewExt), typeof(ScrollViewExtRenderer))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
 {
     public class ScrollViewExtRenderer : ScrollViewRenderer

@@ -6,6 +6,8 @@ using Android.Content;
 using BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 
+[assembly: ExportRenderer(typeof(SearchBarExt), typeof(BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer.SearchBarExtRenderer))]
+
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
 {
     public class SearchBarExtRenderer : SearchBarRenderer

@@ -5,7 +5,6 @@ using BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using BELLERA.BRIRITRO.TaskFlow.Core.Managers;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 {

@@ -13,7 +13,6 @@ using TimeSpan = System.TimeSpan;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 {
-	[XamlFilePath("UI/View/CreateTask/AddTaskStepOnePage.xaml")]
 	public partial class AddTaskStepOnePage : StackLayout
 	{
 		private TapGestureRecognizer _tgrLanguageClick;

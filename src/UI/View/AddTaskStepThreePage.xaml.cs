@@ -6,7 +6,6 @@ using ListView = Xamarin.Forms.ListView;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 {
-	[XamlFilePath("UI/View/CreateTask/AddTaskStepThreePage.xaml")]
 	public partial class AddTaskStepThreePage : StackLayout
 	{
 		private bool _flagGesture = true;

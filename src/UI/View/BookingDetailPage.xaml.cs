@@ -265,7 +265,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                         // this still runs.
                         stackCommentTitleBooking.Text = AppResource.Comments + " (" +
                                                         _oModel.BookingDetail.CommentList.Count + ")";
-                        View templblComments = stackCommentList.Children[0];
+                        Xamarin.Forms.View templblComments = stackCommentList.Children[0];
                         stackCommentList.Children.Clear();
                         stackCommentList.Children.Add(templblComments);
                     }

@@ -66,7 +66,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             labelPrev.GestureRecognizers.Add(_tgrMonth);
             LblToday.GestureRecognizers.Add(_tgrMonth);
 
-            LblToday.Text = Localization.AppResource.Today + ", " + CultureInfo.CurrentCulture.TextInfo.ToTitleCase(DateTime.Now.ToString("dd MMM", Common.GetCulturalInfo()));
+            LblToday.Text = AppResource.Today + ", " + CultureInfo.CurrentCulture.TextInfo.ToTitleCase(DateTime.Now.ToString("dd MMM", Common.GetCulturalInfo()));
         }
 
         #endregion
@@ -89,11 +89,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     if (!Common.IsNetworkAvailable())
                     {
-                        Common.ShowToast(Localization.AppResource.NoInternet, 2);
+                        Common.ShowToast(AppResource.NoInternet, 2);
                     
                     }else
                     {
-                        Common.ShowToast(Localization.AppResource.ServiceIsNotAvailable, 2);
+                        Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
                     }
                     return;
                 }
@@ -188,7 +188,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     var tasksResponse = ServiceManager.GetInstance().HttpRequest<TaskListResponse>(SoapMethod.GetTaskList, tasksQuery);
                     if (tasksResponse == null)
                     {
-                        Common.ShowToast(Localization.AppResource.ServiceIsNotAvailable, 2);
+                        Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
                     }
                     else
                     {
@@ -215,7 +215,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
                     if (bookingOverviewResponse == null)
                     {
-                        Common.ShowToast(Localization.AppResource.ServiceIsNotAvailable, 2);
+                        Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
                     }
                     else
                     {
@@ -239,7 +239,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     var response = ServiceManager.GetInstance().HttpRequest<FindActivityResponse>(SoapMethod.FindActivity, arg);
                     if (response == null)
                     {
-                        Common.ShowToast(Localization.AppResource.ServiceIsNotAvailable, 2);
+                        Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
 
                     }
                     else

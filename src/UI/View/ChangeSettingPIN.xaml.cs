@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;

@@ -1,6 +1,6 @@
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Infrastructure;
-using BELLERA.BRIRITRO.TaskFlow.UI.ViewModel.PlaceFilterViewModel;
+using static BELLERA.BRIRITRO.TaskFlow.UI.ViewModel.PlaceFilterViewModel;
 using System;
 using Xamarin.Forms;
 

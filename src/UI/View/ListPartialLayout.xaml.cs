@@ -5,6 +5,7 @@ using Xamarin.Forms;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ListPartialLayout : StackLayout
     {
         public ListPartialLayout()

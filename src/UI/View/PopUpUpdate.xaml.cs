@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Net;
 using System.IO;
 using Xamarin.Forms.Xaml;
-using BELLERA.BRIRITRO.TaskFlow.Core.Helpers;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer;
 using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
-using BELLERA.BRIRITRO.TaskFlow.Core.Ressources;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Common;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Configuration;

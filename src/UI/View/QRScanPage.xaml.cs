@@ -56,7 +56,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         ///  \~german Ergebnis, das wir vom Scanner erhalten haben.
         /// </summary>
         /// <param name="result">\~english Scanner result. \~german Ergebnis scannen.</param>
-        public void Handle_OnScanResult(Result result)
+        public void Handle_OnScanResult(ZXing.Result result)
         {
             Device.BeginInvokeOnMainThread(() =>
             {

@@ -45,7 +45,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // Only an exact TaskListResponse counts here; a subclass fails the GetType() check.
             // The unassigned flag must be false, because a caller that passes both would otherwise
             // be routed into the grouped unassigned branch.
-            if (view == HomePage.TASK && listItems != null && listItems.GetType() == typeof(TaskListResponse) && !isFromUnAsssignedList)
+            if (view == HomePage.TASKS && listItems != null && listItems.GetType() == typeof(TaskListResponse) && !isFromUnAsssignedList)
             {
                 // Filtering and sorting are applied once, here. Typing later only narrows this
                 // list and never goes back to the raw response, so a setting that changes while
@@ -158,7 +158,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             _analytics.Track(EnumAnalytics.SearchPage);
             // Every view other than TASK is logged as the booking search page, and that includes
             // activities and unassigned tasks.
-            _analytics.Track(EnumAnalytics.SearchPage, _view == HomePage.TASK ? "Task Search Page" : "Booking Search Page");
+            _analytics.Track(EnumAnalytics.SearchPage, _view == HomePage.TASKS ? "Task Search Page" : "Booking Search Page");
         }
 
         protected override void OnDisappearing()
@@ -178,7 +178,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         private void SearchTask_OnTextChanged(object sender, TextChangedEventArgs e)
         {
             var keyword = searchItems.Text;
-            if (_view == Core.HomePage.TASK && !_isFromUnAsssignedList)
+            if (_view == Core.HomePage.TASKS && !_isFromUnAsssignedList)
             {
                 // This is a deferred query. Any() and the list view each enumerate it again, so
                 // the filter runs several times per keystroke. WorkType.WorkGroup is dereferenced
@@ -418,7 +418,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (e.Item == null) return;
             // The unassigned flag routes to task details whatever the view is, matching the way
             // the constructor chose its branch.
-            if (_view == Core.HomePage.TASK || _isFromUnAsssignedList)
+            if (_view == Core.HomePage.TASKS || _isFromUnAsssignedList)
             {
                 Navigation.PushAsync(new TaskDetailPage(((TaskDetails) e.Item).Id));
             }
@@ -459,7 +459,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             });
             // Casts the root page to the page type of the source list. If the root is a different
             // page, this throws InvalidCastException.
-            if (_view == Core.HomePage.TASK || _isFromUnAsssignedList)
+            if (_view == Core.HomePage.TASKS || _isFromUnAsssignedList)
                 ((TaskListPage)Navigation.NavigationStack[0]).IsOnlyRefreshList = true;
             else
                 ((BookingListPage)Navigation.NavigationStack[0]).IsOnlyRefreshList = true;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Rg.Plugins.Popup.Services;
 using BELLERA.BRIRITRO.TaskFlow.Core;
-using BELLERA.BRIRITRO.TaskFlow.Core.Multilingual;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Infrastructure;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager;
 using BELLERA.BRIRITRO.TaskFlow.UI.ViewModel;

@@ -1,4 +1,5 @@
 using BELLERA.BRIRITRO.TaskFlow.Core;
+using BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer;
 using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Booking;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
-using BELLERA.BRIRITRO.TaskFlow.Core.Services;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task;
 using BELLERA.BRIRITRO.TaskFlow.UI.ViewModel;
 using System;
@@ -59,7 +58,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // Reads the stored work group JSON. The page cannot build if the property holds
             // nothing or WorkGroups is missing.
             var workGroupData = JsonConvert.DeserializeObject<GetWorkGroupResponse>(
-                Convert.ToString(Properties.GetApplicationProperty("WorkGroups")));
+                Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
 
             // Keeps only the groups with a responsible whose EmployeeId contains the current
             // employee's id. SelectMany yields a group once for every matching responsible, so the
@@ -117,7 +116,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             string result = null;
             var workGroupData = JsonConvert.DeserializeObject<GetWorkGroupResponse>(
-                   isFromUnAssignedFilter ? Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned")) : Convert.ToString(Properties.GetApplicationProperty("WorkGroups")));
+                   isFromUnAssignedFilter ? Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned", true)) : Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
 
             var objFinalList = workGroupData.WorkGroups.SelectMany(
                 workGroup => workGroup.Responsibles.Where(
@@ -457,7 +456,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         private void ResetWorkGroupSelection()
         {
             var workGroupData = JsonConvert.DeserializeObject<GetWorkGroupResponse>(
-                Convert.ToString(Properties.GetApplicationProperty("WorkGroups")));
+                Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
             var workGroups = workGroupData.WorkGroups;
 
             foreach (var workGroup in workGroups)

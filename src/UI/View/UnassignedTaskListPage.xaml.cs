@@ -8,11 +8,8 @@ using Toasts.Forms.Plugin.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XLabs.Forms.Controls;
-using BELLERA.BRIRITRO.TaskFlow.UI.Cell;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
-using BELLERA.BRIRITRO.TaskFlow.Core.Model;
-using BELLERA.BRIRITRO.TaskFlow.Core.Services;
 using BELLERA.BRIRITRO.TaskFlow.UI.ViewModel;
 using BELLERA.BRIRITRO.TaskFlow.Core.CustomRenderer;
 

@@ -10,6 +10,7 @@ using Acr.UserDialogs;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task;
+using Language = BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task.Language;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager;
 using BELLERA.BRIRITRO.TaskFlow.UI.View;
 using Xamarin.Forms;

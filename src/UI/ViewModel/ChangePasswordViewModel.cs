@@ -4,7 +4,7 @@ using System.Windows.Input;
 using BELLERA.BRIRITRO.TaskFlow.Core;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.ChangePassword;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager;
-using BELLERA.BRIRITRO.TaskFlow.Resources;
+using BELLERA.BRIRITRO.TaskFlow;
 using BELLERA.BRIRITRO.TaskFlow.UI.View;
 using Xamarin.Forms;
 

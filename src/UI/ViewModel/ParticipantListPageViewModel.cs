@@ -9,7 +9,7 @@ using BELLERA.BRIRITRO.TaskFlow.Core.Enums;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Activities;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Participant;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager;
-using BELLERA.BRIRITRO.TaskFlow.Resources;
+using BELLERA.BRIRITRO.TaskFlow;
 using Xamarin.Forms;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel

@@ -6,7 +6,7 @@ using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Infrastructure;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Login;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.ServiceManager;
 using BELLERA.BRIRITRO.TaskFlow.UI.CustomControls;
-using BELLERA.BRIRITRO.TaskFlow.UI.View.App;
+using BELLERA.BRIRITRO.TaskFlow.UI.View;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Common;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Login;
-using static BELLERA.BRIRITRO.TaskFlow.Core.Constants;
+using static BELLERA.BRIRITRO.TaskFlow.Core.Constant;
 
 namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Booking
 {

@@ -6,6 +6,8 @@ using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.TaskComment;
 
 namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.BookingComment
 {
+    using Common = BELLERA.BRIRITRO.TaskFlow.Core.Common;
+
     /// <summary>
     /// Comment on a booking, with display text based on the creation or modification time.
     /// </summary>

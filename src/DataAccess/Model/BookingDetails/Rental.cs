@@ -6,6 +6,8 @@ using BELLERA.BRIRITRO.TaskFlow.UI.View;
 
 namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.BookingDetails
 {
+    using Common = BELLERA.BRIRITRO.TaskFlow.Core.Common;
+
     /// <summary>
     /// Rental with its lines, customer and tasks; two rentals are equal when their RentalNo values
     /// match.

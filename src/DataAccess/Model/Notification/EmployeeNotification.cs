@@ -1,6 +1,7 @@
 using System;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Login;
 using BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task;
+using WorkType = BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Login.WorkType;
 
 namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Notification
 {

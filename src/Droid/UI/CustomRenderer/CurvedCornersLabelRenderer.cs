@@ -6,7 +6,6 @@ using BELLERA.BRIRITRO.TaskFlow.Droid.UI.CustomRenderer;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(CurvedCornersLabel), typeof(CurvedCornersLabelRenderer))]
 namespace BELLERA.BRIRITRO.TaskFlow.Droid.UI.CustomRenderer
 {
     /// <summary>

@@ -3,9 +3,9 @@ using Xamarin.Forms;
 
 namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 {
-    public partial class BookingFastCell
+    public partial class BookingListItem
     {
-        public BookingFastCell()
+        public BookingListItem()
         {
             InitializeComponent();
         }

@@ -1,0 +1,8 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    public enum EBookingorTasks
+    {
+        ISTASK,
+        ISBOOKING
+    }
+}

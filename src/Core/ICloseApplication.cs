@@ -1,0 +1,10 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    /// <summary>
+    /// Closes the app.
+    /// </summary>
+    public interface ICloseApplication
+    {
+        void CloseApp();
+    }
+}

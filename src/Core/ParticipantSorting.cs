@@ -1,0 +1,9 @@
+namespace BELLERA.BRIRITRO.TaskFlow.Core
+{
+    public enum ParticipantSorting
+    {
+        All,
+        Present,
+        Absent
+    }
+}
