@@ -272,8 +272,6 @@ namespace Firebase.Firestore
                 return new Android.Gms.Tasks.Task(null, ex);
             }
         }
-
-        public DocumentReference Document(string documentPath) => new DocumentReference(_path, documentPath);
     }
 
     public class DocumentReference : Java.Lang.Object

@@ -92,13 +92,6 @@ namespace Java.Lang
         public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    public class Exception : System.Exception
-    {
-        public Exception(string message) : base(message)
-        {
-        }
-    }
-
     public interface ICharSequence
     {
     }

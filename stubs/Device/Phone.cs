@@ -43,6 +43,17 @@ namespace TaskFlow.Device
         {
             Directory.CreateDirectory(dataDir);
             Android.App.Application.DataDirectory = Path.GetFullPath(dataDir);
+            // A fresh phone: no app process, nothing on screen from an earlier phone of this process.
+            Looper.MainLooper?.Quit();
+            Android.OS.Process.Killed = true;
+            AndroidPlatform.Dialogs.Clear();
+            lock (AlertDialog.Shown)
+                AlertDialog.Shown.Clear();
+            lock (NotificationManager.Posted)
+                NotificationManager.Posted.Clear();
+            lock (Activity.StartedActivities)
+                Activity.StartedActivities.Clear();
+            _printedToasts = Acr.UserDialogs.UserDialogs.Toasts.Count;
             Context.StartActivityHandler = DeliverIntent;
             HttpMonitor.Start();
             // What the app writes to the console goes to the phone's log, <data>/logcat.txt.
@@ -190,7 +201,7 @@ namespace TaskFlow.Device
                     continue;
                 Assembly assembly;
                 try { assembly = Assembly.Load(AssemblyName.GetAssemblyName(file)); }
-                catch (BadImageFormatException) { continue; }
+                catch (Exception) { continue; }
                 Type[] types;
                 try { types = assembly.GetTypes(); }
                 catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
@@ -485,6 +496,8 @@ namespace TaskFlow.Device
         public void Dispose()
         {
             Close();
+            Android.OS.Process.Killed = true;
+            Looper.MainLooper?.Quit();
             Console.SetOut(_console);
             _logcat.Dispose();
         }

@@ -277,9 +277,10 @@ namespace TaskFlow.Device
         /// <summary>An element's x:Name (XAML stores it as StyleId), else the field that holds it.</summary>
         string NameOf(Element element)
         {
-            if (!string.IsNullOrEmpty(element.StyleId))
-                return element.StyleId;
-            return _fieldNames.TryGetValue(element, out var name) ? name : null;
+            // The field first: the app uses StyleId as state (checked or not), so it can change after the XAML set it.
+            if (_fieldNames.TryGetValue(element, out var name))
+                return name;
+            return string.IsNullOrEmpty(element.StyleId) ? null : element.StyleId;
         }
 
         /// <summary>Names the elements an app class (page, view, cell) keeps in its fields.</summary>
@@ -426,7 +427,11 @@ namespace TaskFlow.Device
         {
             if (!int.TryParse(number, out var n))
                 throw new DeviceException("item LIST INDEX takes a number");
-            var list = One<ListView>(listKey);
+            // A list without a name is "list": the first one on screen (the menu's when it is open).
+            var list = Find(listKey, x => x.Element is ListView).FirstOrDefault()?.Element as ListView
+                ?? (string.Equals(listKey, "list", StringComparison.OrdinalIgnoreCase) ? _shown.Select(x => x.Element).OfType<ListView>().FirstOrDefault() : null);
+            if (list == null)
+                throw new DeviceException("no list \"" + listKey + "\" on screen");
             var row = _shown.FirstOrDefault(s => s.List == list && s.Element is Cell && s.Name == n.ToString(CultureInfo.InvariantCulture));
             if (row == null)
                 throw new DeviceException("list \"" + listKey + "\" has no row " + n);

@@ -121,9 +121,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 		{
 			if(ValidateData())
 			{
-				Core.Properties.SetApplicationProperty("WEBSHOPURL", EntryWebShopUrl.Text);
-				Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text);
-				Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text);
+				Core.Properties.SetApplicationProperty("WEBSHOPURL", EntryWebShopUrl.Text, true);
+				Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text, true);
+				Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text, true);
 				Core.Properties.SetApplicationProperty(Constant.IS_SAVED, true, false);
 				Core.Common.ShowToast(AppResource.ConfigurationSaved);
 			}
@@ -143,8 +143,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					ServiceManager.GetInstance().BaseUrl = EntryWebShopUrl.Text;
 					string oldWebShopId = Convert.ToString(Core.Properties.GetApplicationProperty("WEBSHOPID", true));
 					string oldPassword = Convert.ToString(Core.Properties.GetApplicationProperty("WEBPASSWORD", true));
-					Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text);
-					Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text);
+					Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text, true);
+					Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text, true);
 					try
 					{
 						// Runs the request off the UI thread. WEBSHOPID and WEBPASSWORD are
@@ -158,11 +158,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 							// first setup the rejected values stay stored.
 							if (oldWebShopId != string.Empty)
 							{
-								Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId);
+								Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
 							}
 							if (oldWebShopId != string.Empty)
 							{
-								Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword);
+								Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
 							}
 							Core.Common.DisplayLoader(false);
 							Core.Common.ShowToast(response != null ? response.Message : AppResource.ServiceIsNotAvailable);
@@ -189,12 +189,12 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 								{
 									if(responseConfiguration.ApplicationConfigurations.Any())
 									{
-										Core.Properties.SetApplicationProperty("SETTINGPIN", responseConfiguration.ApplicationConfigurations.First().Config.SettingAuthPin);
+										Core.Properties.SetApplicationProperty("SETTINGPIN", responseConfiguration.ApplicationConfigurations.First().Config.SettingAuthPin, true);
 									}
 								}
 							}
 
-							Core.Properties.SetApplicationProperty("SERVICEVERSION", response.Result.ServiceVersion);
+							Core.Properties.SetApplicationProperty("SERVICEVERSION", response.Result.ServiceVersion, true);
 							_analytics.AddCustomCrashParameter(response.Result.WSDLUrl, response.Result.ServiceVersion, response.Result.TaskFlowVersion, EntryWebShopId.Text);
 
 							if(response.Result.TaskFlowVersion != null && !response.Result.TaskFlowVersion.Equals("1.6.0.0"))
@@ -222,13 +222,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
 							// Clears the stored login credentials so the login page opens empty
 							// for the new server.
-							Core.Properties.SetApplicationProperty("USERNAME", string.Empty);
-							Core.Properties.SetApplicationProperty("PASSWORD", string.Empty);
+							Core.Properties.SetApplicationProperty("USERNAME", string.Empty, true);
+							Core.Properties.SetApplicationProperty("PASSWORD", string.Empty, true);
 
-							Core.Properties.SetApplicationProperty("WEBSHOPURL", EntryWebShopUrl.Text);
-							Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text);
-							Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text);
-							Core.Properties.SetApplicationProperty("WSDLURL", response.Result.WSDLUrl);
+							Core.Properties.SetApplicationProperty("WEBSHOPURL", EntryWebShopUrl.Text, true);
+							Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text, true);
+							Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text, true);
+							Core.Properties.SetApplicationProperty("WSDLURL", response.Result.WSDLUrl, true);
 							NavigationPage.SetHasNavigationBar(new LoginPage(AppResource.ConnectionSuccessful), false);
 							// The settings now come from a tested connection, so the flag set by
 							// Save is cleared.
@@ -258,7 +258,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					{
 						// Only the shop ID is restored when an exception is thrown. The password
 						// entered in this attempt stays stored.
-						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId);
+						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
 						Logger.Log("Error in ValidateService : ", ex);
 						Core.Common.DisplayLoader(false);
 						Core.Common.ShowToast(AppResource.ServiceIsNotAvailable);

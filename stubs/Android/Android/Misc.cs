@@ -162,8 +162,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => _children[index];
 
-        public void AddView(View child) => _children.Add(child);
-
         protected virtual bool DrawChild(Android.Graphics.Canvas canvas, View child, long drawingTime) => true;
     }
 

@@ -14,8 +14,6 @@ namespace Android.OS
 
         public string GetString(string key) => _strings.TryGetValue(key, out var value) ? value : null;
 
-        public ICollection<string> KeySet() => _strings.Keys;
-
         public override string ToString()
         {
             var parts = new List<string>();
