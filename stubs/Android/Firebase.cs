@@ -1,7 +1,7 @@
 // Stand-in for the Firebase SDK bindings (Common, Crashlytics, Analytics, Firestore, RemoteConfig,
-// Auth, Messaging, Iid). Firestore reads <data>/firestore.json, Remote Config serves the app's own
-// Resources/xml defaults, Analytics and Crashlytics record what they are given, Messaging hands the
-// app the messages the device is given.
+// Auth, Messaging, Iid). Firestore reads <data>/firestore.json, Remote Config serves the values
+// published in <data>/remote_config.json over the app's own Resources/xml defaults, Analytics and
+// Crashlytics record what they are given, Messaging hands the app the messages the device is given.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -154,6 +154,7 @@ namespace Firebase.Crashlytics
         {
             lock (CustomKeys)
                 CustomKeys[key] = value;
+            Console.WriteLine("FirebaseCrashlytics: custom key " + key + "=" + value);
         }
 
         public void SetUserId(string identifier) => UserId = identifier;
@@ -177,6 +178,7 @@ namespace Firebase.Analytics
         {
             lock (Events)
                 Events.Add((name, parameters));
+            Console.WriteLine("FA: Logging event: name=" + name + ", params=" + (parameters?.ToString() ?? "Bundle[]"));
         }
     }
 }
@@ -344,19 +346,20 @@ namespace Firebase.RemoteConfig
     }
 
     /// <summary>
-    /// Remote Config of this device: there is no Firebase project to fetch from, so the served
-    /// template is the app's own defaults file (Resources/xml/&lt;name&gt;.xml).
+    /// Remote Config of this device: the template published for the app is the data folder's
+    /// remote_config.json, { "key": "value" }, read afresh on every read (so a fetch is always
+    /// current); a key it lacks falls back to the defaults resource (Resources/xml/&lt;name&gt;.xml).
     /// </summary>
     public class FirebaseRemoteConfig : Java.Lang.Object
     {
         static readonly Dictionary<string, FirebaseRemoteConfig> Instances = new Dictionary<string, FirebaseRemoteConfig>();
 
         Dictionary<string, string> _defaults = new Dictionary<string, string>();
-        Dictionary<string, string> _fetched;
-        Dictionary<string, string> _active = new Dictionary<string, string>();
-        int _defaultsResource;
 
         public FirebaseRemoteConfigSettings Settings { get; private set; }
+
+        /// <summary>The published template: &lt;data folder&gt;/remote_config.json.</summary>
+        public static string DataFile => Path.Combine(Android.App.Application.DataDirectory, "remote_config.json");
 
         public static FirebaseRemoteConfig Instance => GetInstance(null);
 
@@ -379,29 +382,30 @@ namespace Firebase.RemoteConfig
 
         public Android.Gms.Tasks.Task SetDefaultsAsync(int resourceId)
         {
-            _defaultsResource = resourceId;
             _defaults = ReadDefaults(resourceId);
             return new Android.Gms.Tasks.Task(null);
         }
 
-        public System.Threading.Tasks.Task FetchAsync()
-        {
-            _fetched = ReadDefaults(_defaultsResource);
-            return System.Threading.Tasks.Task.CompletedTask;
-        }
+        public System.Threading.Tasks.Task FetchAsync() => System.Threading.Tasks.Task.CompletedTask;
 
-        public Android.Gms.Tasks.Task FetchAndActivate()
-        {
-            _fetched = ReadDefaults(_defaultsResource);
-            _active = _fetched;
-            return new Android.Gms.Tasks.Task(new Java.Lang.Boolean(true));
-        }
+        public Android.Gms.Tasks.Task FetchAndActivate() => new Android.Gms.Tasks.Task(new Java.Lang.Boolean(true));
 
         public string GetString(string key)
         {
-            if (_active.TryGetValue(key, out var value) || _defaults.TryGetValue(key, out value))
+            if (ReadPublished().TryGetValue(key, out var value) || _defaults.TryGetValue(key, out value))
                 return value;
             return string.Empty;
+        }
+
+        static Dictionary<string, string> ReadPublished()
+        {
+            var result = new Dictionary<string, string>();
+            if (!File.Exists(DataFile))
+                return result;
+            using (var doc = JsonDocument.Parse(File.ReadAllText(DataFile)))
+                foreach (var property in doc.RootElement.EnumerateObject())
+                    result[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() : property.Value.ToString();
+            return result;
         }
 
         /// <summary>The file the defaults resource id names, or null.</summary>

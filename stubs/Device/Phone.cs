@@ -34,6 +34,7 @@ namespace TaskFlow.Device
         AppState _state = AppState.NotRunning;
         int _printedErrors;
         int _printedToasts;
+        int _printedShares;
 
         /// <summary>How long a command may keep the app busy before the screen is printed anyway.</summary>
         public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
@@ -43,6 +44,8 @@ namespace TaskFlow.Device
         {
             Directory.CreateDirectory(dataDir);
             Android.App.Application.DataDirectory = Path.GetFullPath(dataDir);
+            // App Center keeps the reports of crashes in the app's files until the next start.
+            Microsoft.AppCenter.Crashes.Crashes.ReportsDirectory = Path.Combine(Android.App.Application.DataDirectory, "files", "appcenter");
             // A fresh phone: no app process, nothing on screen from an earlier phone of this process.
             Looper.MainLooper?.Quit();
             Android.OS.Process.Killed = true;
@@ -54,6 +57,7 @@ namespace TaskFlow.Device
             lock (Activity.StartedActivities)
                 Activity.StartedActivities.Clear();
             _printedToasts = Acr.UserDialogs.UserDialogs.Toasts.Count;
+            _printedShares = Plugin.Share.CrossShare.SharedMessages.Count;
             Context.StartActivityHandler = DeliverIntent;
             HttpMonitor.Start();
             // What the app writes to the console goes to the phone's log, <data>/logcat.txt.
@@ -158,6 +162,9 @@ namespace TaskFlow.Device
             {
                 Android.OS.Process.Killed = false;
                 Looper.PrepareMainLooper();
+                _printedErrors = 0;
+                // A new process: no page of the earlier one still listens to messages.
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             }
             var type = FindLauncherActivity();
             Looper.MainLooper.Post(() =>
@@ -408,6 +415,9 @@ namespace TaskFlow.Device
             var toasts = Acr.UserDialogs.UserDialogs.Toasts;
             for (; _printedToasts < toasts.Count; _printedToasts++)
                 lines.Add("toast: " + toasts[_printedToasts]);
+            var shares = Plugin.Share.CrossShare.SharedMessages;
+            for (; _printedShares < shares.Count; _printedShares++)
+                lines.Add("shared \"" + shares[_printedShares].Title + "\": " + shares[_printedShares].Text);
 
             lock (NotificationManager.Posted)
                 for (int i = 0; i < NotificationManager.Posted.Count; i++)
@@ -427,7 +437,11 @@ namespace TaskFlow.Device
                 lock (looper.Errors)
                 {
                     for (; _printedErrors < looper.Errors.Count; _printedErrors++)
+                    {
+                        // On a phone the app would die of it, and App Center would keep the report.
+                        Microsoft.AppCenter.Crashes.Crashes.SaveCrash(looper.Errors[_printedErrors]);
                         lines.Add("error: " + Describe(looper.Errors[_printedErrors]));
+                    }
                 }
             }
             return string.Join("\n", lines.Where(l => !string.IsNullOrEmpty(l))) + "\n";

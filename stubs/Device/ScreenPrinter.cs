@@ -155,7 +155,7 @@ namespace TaskFlow.Device
             if (element.GetType().Name == "ZXingScannerView")
                 lines.Add(indent + "scanner" + name);
             else if (tap.Length > 0 || (shown.Name != null && element is Image))
-                lines.Add(indent + (element is Image ? "image" : "view") + name + tap);
+                lines.Add(indent + (element is Image ? "image" : "view") + name + tap + (element is Image image && image.Source is FileImageSource file ? " [" + file.File + "]" : ""));
 
             foreach (var child in Children(element))
                 Walk(child, depth, lines, row);

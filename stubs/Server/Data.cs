@@ -26,10 +26,11 @@ namespace TaskFlowServer
         public List<Attendee> Participants { get; set; } = new();
         public List<M.Participant.Card> Cards { get; set; } = new();
         public List<Note> Notifications { get; set; } = new();
+        public List<Release> Releases { get; set; } = new();
 
         /// <summary>
         /// Reads the seed. A date is written relative to today as "@D" + day offset + "T" + time
-        /// (e.g. "@-1T09:30" is yesterday at 09:30), or as "@now" + minutes (e.g. "@now-90"),
+        /// (e.g. "@-1T09:30" is yesterday at 09:30), or as "@now" + minutes (e.g. "@now-90", "@now-0.5"),
         /// so the data always lies around the day the server starts.
         /// </summary>
         public static Store Load(string path)
@@ -40,8 +41,8 @@ namespace TaskFlowServer
             text = Regex.Replace(text, "\"@D([+-]?\\d+)T(\\d\\d):(\\d\\d)\"", m =>
                 "\"" + today.AddDays(int.Parse(m.Groups[1].Value)).AddHours(int.Parse(m.Groups[2].Value))
                     .AddMinutes(int.Parse(m.Groups[3].Value)).ToString("yyyy-MM-ddTHH:mm:ss") + "\"");
-            text = Regex.Replace(text, "\"@now([+-]\\d+)?\"", m =>
-                "\"" + now.AddMinutes(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-ddTHH:mm:ss") + "\"");
+            text = Regex.Replace(text, "\"@now([+-]\\d+(\\.\\d+)?)?\"", m =>
+                "\"" + now.AddMinutes(m.Groups[1].Success ? double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0).ToString("yyyy-MM-ddTHH:mm:ss") + "\"");
             return JsonConvert.DeserializeObject<Store>(text, Json.Settings);
         }
     }

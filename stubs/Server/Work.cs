@@ -449,7 +449,10 @@ namespace TaskFlowServer
         private object UpdatePresence(Call c)
         {
             var request = c.Json<M.Participant.UpdateParticipantPresenceRequest>();
-            var people = request == null ? new List<Attendee>() : D.Participants.Where(p => p.DayId == request.ActivityDayId
+            // Presence is registered from the activity day on, not ahead of it.
+            bool early = request != null && D.Activities.Where(a => a.Days != null).SelectMany(a => a.Days)
+                .Any(d => d.Id == request.ActivityDayId && d.Period.From.Date > DateTime.Today);
+            var people = request == null || early ? new List<Attendee>() : D.Participants.Where(p => p.DayId == request.ActivityDayId
                 && (request.EntryParticipantId == Guid.Empty || p.EntryParticipant?.Id == request.EntryParticipantId)).ToList();
             foreach (var person in people)
                 person.Attendance = request.Present;
@@ -459,8 +462,8 @@ namespace TaskFlowServer
                 ValidationResult = new M.Participant.PresenceResponse
                 {
                     IsValid = people.Count > 0,
-                    Message = people.Count > 0 ? null : "Participant not found.",
-                    BrokenRuleName = people.Count > 0 ? null : "ParticipantNotFound"
+                    Message = early ? "Presence cannot be registered before the activity day." : people.Count > 0 ? null : "Participant not found.",
+                    BrokenRuleName = early ? "ActivityDayNotStarted" : people.Count > 0 ? null : "ParticipantNotFound"
                 }
             };
         }

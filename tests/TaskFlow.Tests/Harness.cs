@@ -1,7 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Loader;
 using Microsoft.AspNetCore.Builder;
-using TaskFlow.Device;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,20 +18,21 @@ namespace TaskFlow.Tests
         readonly WebApplication _server;
         public string Url { get; }
         public string DataDir { get; }
-        public Phone Phone { get; }
+        public PhoneProcess Phone { get; }
         public string Screen { get; private set; }
 
-        public Harness()
+        /// <param name="dataFile">Seed data for the server instead of its own data.json.</param>
+        public Harness(string dataFile = null)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Url = $"http://127.0.0.1:{port}/";
-            _server = TaskFlowServer.Program.Create(new[] { "--urls", Url.TrimEnd('/') });
+            _server = TaskFlowServer.Program.Create(new[] { "--urls", Url.TrimEnd('/') }, dataFile);
             _server.StartAsync().Wait();
             DataDir = Path.Combine(Path.GetTempPath(), "taskflow-test-" + Guid.NewGuid().ToString("N"));
-            Phone = new Phone(DataDir);
+            Phone = new PhoneProcess(DataDir);
             Screen = Phone.Launch();
         }
 
@@ -59,5 +61,48 @@ namespace TaskFlow.Tests
             _server.DisposeAsync().AsTask().Wait();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
+    }
+
+    /// <summary>
+    /// The phone stand-in with the app in a process of its own: the device and the app are loaded anew, as a phone
+    /// starts a new process for a new install, so nothing an earlier test's app left in static state carries over.
+    /// </summary>
+    public sealed class PhoneProcess : IDisposable
+    {
+        sealed class Process : AssemblyLoadContext
+        {
+            readonly AssemblyDependencyResolver _resolver = new AssemblyDependencyResolver(typeof(PhoneProcess).Assembly.Location);
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                var path = _resolver.ResolveAssemblyToPath(name);
+                return path == null ? null : LoadFromAssemblyPath(path);
+            }
+
+            protected override IntPtr LoadUnmanagedDll(string name)
+            {
+                var path = _resolver.ResolveUnmanagedDllToPath(name);
+                return path == null ? IntPtr.Zero : LoadUnmanagedDllFromPath(path);
+            }
+        }
+
+        readonly Process _process = new Process();
+        readonly object _phone;
+
+        public PhoneProcess(string dataDir)
+        {
+            _phone = Activator.CreateInstance(Type("Device", "TaskFlow.Device.Phone"), dataDir);
+        }
+
+        public string Launch() => (string)_phone.GetType().GetMethod("Launch").Invoke(_phone, null);
+
+        public string Run(string command) => (string)_phone.GetType().GetMethod("Run").Invoke(_phone, new object[] { command });
+
+        /// <summary>A static property of the app's process, e.g. the app's settings or its database.</summary>
+        public dynamic Static(string assembly, string type, string property) => Type(assembly, type).GetProperty(property).GetValue(null);
+
+        Type Type(string assembly, string name) => _process.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
+
+        public void Dispose() => ((IDisposable)_phone).Dispose();
     }
 }

@@ -85,9 +85,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             _analytics = DependencyService.Get<IAnalyticsService>(DependencyFetchTarget.GlobalInstance);
 
 
-            // These four subscriptions are removed in OnDisappearing; OnAppearing re-adds only
-            // "Done" and "BookingData", so after the first return to this page "Error" and
-            // "UpdatedParticipant" no longer reach it.
+            // These four subscriptions are removed in OnDisappearing and added again by
+            // OnAppearing when the page returns from a page it opened.
             MessagingCenter.Subscribe<BookingDetailPageViewModel, string>(this, "Done", AddComments);
             MessagingCenter.Subscribe<BookingDetailPageViewModel, string>(this, "Error", OnErrorInLoadingData);
             MessagingCenter.Subscribe<BookingDetailPageViewModel, string>(this, "BookingData", AddSalesArticles);
@@ -150,6 +149,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     (sender, newMessage) => AddComments(sender, newMessage));
                 MessagingCenter.Subscribe<BookingDetailPageViewModel, string>(this, "BookingData",
                     (sender, newMessage) => AddSalesArticles(sender, newMessage));
+                MessagingCenter.Subscribe<BookingDetailPageViewModel, string>(this, "Error", OnErrorInLoadingData);
+                MessagingCenter.Subscribe<BookingDetailPageViewModel, bool>(this, "UpdatedParticipant", UpdateParticpant);
                 // Reloads the booking so edits made on a child page, such as an edited comment,
                 // are shown on return.
                 _oModel.BookingDetails.Execute(null);
@@ -397,6 +398,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 // The label's StyleId holds the task id set in AddComments.
                 Navigation.PushAsync(new TaskDetailPage(lbltemp.StyleId));
+                // As for an edited comment, the page subscribes and reloads again on return.
+                _subscriptionCount++;
                 _analytics.Track(EnumAnalytics.BookingDetailPage, "Linking redirection", "Booking to Task");
             }
         }
@@ -423,6 +426,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 // The label's StyleId holds the rental id set in AddComments.
                 Navigation.PushAsync(new RentalDetailPage(lbltemp.StyleId));
+                // As for an edited comment, the page subscribes and reloads again on return.
+                _subscriptionCount++;
                 _analytics.Track(EnumAnalytics.BookingDetailPage, "Linking redirection", "Booking to Rental");
             }
         }

@@ -765,6 +765,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             Device.BeginInvokeOnMainThread(() =>
             {
                 listBooking.ItemsSource = (ObservableCollection<ViewModel.TaskflowMainPageViewModel.GroupListBooking>)bookings;
+                // UpdateList collapses the group the new list shows expanded.
+                _prevExpIndex = Math.Max(0, ((ObservableCollection<ViewModel.TaskflowMainPageViewModel.GroupListBooking>)bookings).ToList().FindIndex(g => g.Expanded));
             });
         }
 

@@ -739,6 +739,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     listpage.IsUpdateCalendar = true;
                     listpage.CurrentDate = SelectedDate;
                     listpage.UpdateLabelCurrentDate();
+                    // The list page takes the new day's groups when it shows again.
+                    listpage.IsOnlyRefreshList = true;
                 }
             }
             else if (_view == HomePage.ACTIVITIES)

@@ -181,7 +181,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                             }
                             Properties.SetApplicationProperty("AutoLogin", true);
                             Properties.SetApplicationProperty("WSDLURL", response.Result.WSDLUrl, true);
-                            Properties.SetApplicationProperty("SetDate", DateTime.Now);
+                            Properties.SetApplicationProperty("SetDate", DateTime.Now.Date);
 
                             _analytics.AddCustomCrashParameter(response.Result.WSDLUrl, null, null, null, entryUser.Text, response.Result.Employee.FullName);
                             _analytics.Track(EnumAnalytics.WSDLUrl, response.Result.WSDLUrl);

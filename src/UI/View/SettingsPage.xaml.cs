@@ -229,7 +229,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 img.StyleId = Convert.ToString(1);
                 defaultHome.IsVisible = true;
                 if (App.EventLogManager.IsStartTracingEvents)
-                    App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "ShowBookings | true");
+                    App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "showActivities | true");
             }
             ((App)Application.Current).ChangePage(new SettingsPage());
         }

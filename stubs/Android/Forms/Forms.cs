@@ -53,6 +53,10 @@ namespace Xamarin.Forms
                 // The platform follows the pages after each action of the (new) main thread.
                 _looper = looper;
                 looper.ActionDone += AndroidPlatform.UpdateVisiblePages;
+                // A new process: the dialogs of its pages come to this platform.
+                MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
+                MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
             }
             if (_initialized)
                 return;
@@ -66,9 +70,6 @@ namespace Xamarin.Forms
             DependencyService.Register<IDeserializer, Deserializer>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
 
-            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (page, args) => AndroidPlatform.Open(new OpenDialog(args)));
         }
     }
 }

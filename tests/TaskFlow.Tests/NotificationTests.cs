@@ -1,0 +1,141 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace TaskFlow.Tests
+{
+    /// <summary>Notifications: the pull into SQLite (J21), the list (J20) and push messages (J28, J29's intents).</summary>
+    public class NotificationTests
+    {
+        const string Inspection = "c2d1e7a0-0003-4b7e-8f00-000000000003";
+        const string InspectionNote = "a1000000-0005-4000-8000-000000000005";
+        const string Bart = "6f1c2a10-0002-4c1e-9a01-000000000002";
+        const string Dana = "6f1c2a10-0004-4c1e-9a01-000000000004";
+
+        /// <summary>Signs anna in, with or without "remember me", and skips the app tour.</summary>
+        static string SignIn(Harness h, bool remember = true)
+        {
+            h.Connect();
+            h.Run("type EntryUser anna", "type EntryPassword anna123");
+            if (remember)
+                h.Run("tap stackRemember");
+            return h.Run("tap ButtonLogin", "tap Skip");
+        }
+
+        static bool HasNotification(Harness h) =>
+            Convert.ToBoolean(((IDictionary<string, object>)h.Phone.Static("Xamarin.Forms.Core", "Xamarin.Forms.Application", "Current").Properties)["HasNotification"]);
+
+        /// <summary>The index of the notification row that shows the text.</summary>
+        static int Row(string screen, string text) =>
+            int.Parse(Regex.Match(screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text)).Groups[1].Value);
+
+        /// <summary>Another employee's call to the shop's service (with the shop's headers); returns the answer.</summary>
+        static string Call(Harness h, HttpMethod method, string path, string json = null)
+        {
+            using var client = new HttpClient();
+            var request = new HttpRequestMessage(method, h.Url + path);
+            request.Headers.Add("ApiKey", "1001");
+            request.Headers.Add("Password", "shop1001");
+            if (json != null)
+                request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            return client.Send(request).Content.ReadAsStringAsync().Result;
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void PullStoresOthersNotificationsAndKeepsThemAfterRestart(bool remember)
+        {
+            using var h = new Harness();
+            SignIn(h, remember);
+            Assert.True(HasNotification(h));
+
+            var screen = h.Run("restart", "tap Notifications");
+            Assert.StartsWith("page: NotificationList", screen);
+            Assert.Contains("Table tennis at Court 2 has been canceled by Dana Willems.", screen);
+            Assert.Contains("City Council has optionally booked Room A for Meeting.", screen);
+            // Anna's own booking comment is never stored; the task notice addressed to her comes only with the
+            // employee id that "remember me" stores.
+            Assert.Equal(remember, screen.Contains("The status of Inspection has been changed to To do by Bart Janssens."));
+            Assert.Equal(remember ? 3 : 2, Regex.Matches(screen, @"^  \[\d+\]", RegexOptions.Multiline).Count);
+            Assert.False(HasNotification(h));
+        }
+
+        [Fact]
+        public void DeletionMarksTheEarlierRowsOfThatTask()
+        {
+            using var h = new Harness();
+            SignIn(h);
+            Assert.Contains("\"Success\":true", Call(h, HttpMethod.Delete, $"Task/Delete?TaskId={Inspection}&DeletedByEmployeeId={Bart}"));
+
+            // The list pulls as it opens, and the pull flags the earlier rows without waiting: the second opening shows them flagged.
+            var screen = h.Run("pause", "resume", "tap Notifications", "back", "tap Notifications");
+            Assert.Equal(0, Row(screen, "Inspection has been deleted by Bart Janssens."));
+            screen = h.Run($"item listNotification {Row(screen, "The status of Inspection has been changed")}");
+            Assert.StartsWith("page: NotificationList", screen);
+            Assert.Contains("toast: Could not open: the task has been deleted.", screen);
+        }
+
+        [Fact]
+        public void PullSkipsBookingNotificationsOfHiddenPlaces()
+        {
+            using var h = new Harness();
+            SignIn(h);
+            h.Run("tap Filter", "tap stackChkBookingPlace", "tap inf-meeting|1", "tap buttonApply", "tap buttonApply");
+            foreach (var booking in new[] { "b0a7c3e1-0003-4f00-9a00-000000000003", "b0a7c3e1-0001-4f00-9a00-000000000001" })
+                Call(h, HttpMethod.Post, "Booking/SaveComment", $"{{\"ReservationId\":\"{booking}\",\"Comment\":\"Hi\",\"EmployeeId\":\"{Dana}\"}}");
+
+            var screen = h.Run("pause", "resume", "tap Notifications");
+            Assert.Contains("Dana Willems has commented on booking Badminton.", screen);
+            Assert.Single(Regex.Matches(screen, "has commented on booking"));
+        }
+
+        [Fact]
+        public void ListShowsNewestFirstAndATapMarksReadAndOpensTheTaskOrBooking()
+        {
+            using var h = new Harness();
+            SignIn(h);
+            var list = h.Run("tap Notifications");
+            Assert.True(Row(list, "Table tennis") < Row(list, "The status of Inspection") && Row(list, "The status of Inspection") < Row(list, "City Council"));
+
+            var screen = h.Run($"item listNotification {Row(list, "The status of Inspection")}");
+            Assert.StartsWith("page: TaskDetailPage \"Inspection\"", screen);
+            Assert.Equal(1, (int)h.Phone.Static("TaskFlow", "BELLERA.BRIRITRO.TaskFlow.UI.View.App", "NotificationDb").GetNotificationById(InspectionNote).Result.IsRead);
+
+            screen = h.Run("back", $"item listNotification {Row(list, "City Council")}");
+            Assert.StartsWith("page: BookingDetailPage", screen);
+            Assert.Contains("Board meeting", screen);
+
+            screen = h.Run("back", $"item listNotification {Row(list, "Table tennis")}");
+            Assert.StartsWith("page: NotificationList", screen);
+            Assert.Contains("toast: Could not open: the booking has been deleted.", screen);
+        }
+
+        [Fact]
+        public void PushPostsANotificationThatOpensItsTask()
+        {
+            using var h = new Harness();
+            SignIn(h);
+            h.Run("tap Notifications", "back");
+            Assert.False(HasNotification(h));
+
+            var screen = h.Run($"push title=Task body=Changed EntityId={Inspection} NotificationType=0 SubNotificationType=1 NotificationId={InspectionNote}");
+            Assert.Contains("notification 1: Task - Changed", screen);
+            Assert.True(HasNotification(h));
+
+            screen = h.Run("notification 1");
+            Assert.StartsWith("page: TaskDetailPage \"Inspection\"", screen);
+            Assert.DoesNotContain("notification 1:", screen);
+        }
+
+        [Theory]
+        [InlineData("0", "2", "Could not open: the task has been deleted.")]
+        [InlineData("2", "4", "Could not open: the booking has been deleted.")]
+        public void PushAboutADeletedEntityShowsItsAlert(string type, string subType, string alert)
+        {
+            using var h = new Harness();
+            SignIn(h);
+            var screen = h.Run("pause", $"push title=Gone body=Deleted EntityId=x NotificationType={type} SubNotificationType={subType} NotificationId=n1", "notification 1");
+            Assert.Contains(alert, screen);
+        }
+    }
+}
