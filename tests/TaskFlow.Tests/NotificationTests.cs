@@ -53,10 +53,10 @@ namespace TaskFlow.Tests
             Assert.StartsWith("page: NotificationList", screen);
             Assert.Contains("Table tennis at Court 2 has been canceled by Dana Willems.", screen);
             Assert.Contains("City Council has optionally booked Room A for Meeting.", screen);
-            // Anna's own booking comment is never stored; the task notice addressed to her comes only with the
-            // employee id that "remember me" stores.
-            Assert.Equal(remember, screen.Contains("The status of Inspection has been changed to To do by Bart Janssens."));
-            Assert.Equal(remember ? 3 : 2, Regex.Matches(screen, @"^  \[\d+\]", RegexOptions.Multiline).Count);
+            // Anna's own booking comment is never stored; the task notice addressed to her comes with or without
+            // "remember me", since the pull asks for the signed-in employee's notifications.
+            Assert.Contains("The status of Inspection has been changed to To do by Bart Janssens.", screen);
+            Assert.Equal(3, Regex.Matches(screen, @"^  \[\d+\]", RegexOptions.Multiline).Count);
             Assert.False(HasNotification(h));
         }
 
