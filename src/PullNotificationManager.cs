@@ -52,7 +52,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
             // at 09:30:00 sends From 09:29:00.
             NotificationListRequest notificationListRequest = new NotificationListRequest()
             {
-                EmployeeId = App.Employee.EmployeeId,
+                EmployeeId = App.Employee?.EmployeeId,
                 From = string.Format("{0:yyyy-MM-ddTHH:mm:ss}", lastSyncDate.AddMinutes(-1)),
                 Until = string.Format("{0:yyyy-MM-ddTHH:mm:ss}", currentTime),
                 IncludeTask = Convert.ToBoolean(Core.Properties.GetApplicationProperty("TaskNoti", false)),

@@ -87,9 +87,27 @@ namespace AndroidX.Core.Content
 {
     public static class FileProvider
     {
+        /// <summary>
+        /// As on a phone: the manifest's provider of this authority names its paths resource; a file under one of
+        /// its external-path roots gets content://authority/name/path-below-the-root, any other file is refused.
+        /// </summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            return Android.Net.Uri.Parse("content://" + authority + "/" + file.AbsolutePath.TrimStart('/'));
+            System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+            var provider = System.Xml.Linq.XDocument.Load(Application.ManifestFile).Descendants("provider")
+                .FirstOrDefault(p => (string)p.Attribute(android + "authorities") == authority);
+            var paths = (string)provider?.Elements("meta-data")
+                .FirstOrDefault(m => (string)m.Attribute(android + "name") == "android.support.FILE_PROVIDER_PATHS")?.Attribute(android + "resource");
+            if (paths == null)
+                throw new System.ArgumentException("Missing android.support.FILE_PROVIDER_PATHS meta-data");
+            var resource = System.IO.Path.Combine(Application.ResourcesDirectory, "xml", paths.Replace("@xml/", "") + ".xml");
+            foreach (var path in System.Xml.Linq.XDocument.Load(resource).Root.Elements("external-path"))
+            {
+                var root = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, (string)path.Attribute("path") ?? "").TrimEnd('/') + "/";
+                if (file.AbsolutePath.StartsWith(root))
+                    return Android.Net.Uri.Parse($"content://{authority}/{(string)path.Attribute("name")}/{file.AbsolutePath.Substring(root.Length)}");
+            }
+            throw new System.ArgumentException("Failed to find configured root that contains " + file.AbsolutePath);
         }
     }
 }

@@ -58,7 +58,10 @@ namespace TaskFlow.Tests
         {
             using var h = new Harness();
             OpenActivities(h);
-            var s = h.Run("tap Youth centre", "item listActivity 0");
+            h.Run("tap Youth centre", "item listActivity 0");
+            // Back in the list, a tap on the opened activity's group keeps it open.
+            Assert.Equal("Summer camp,Craft workshop", Rows(h.Run("back", "tap Youth centre")));
+            var s = h.Run("item listActivity 0");
             Assert.Contains("page: ActivityDetailPage \"SC01 - Summer camp\"", s);
             Assert.Contains($"label: {Today} 09:00 - {Today} 16:00", s);
             Assert.Contains("label: 3\nlabel: 1\nlabel: 2\n", s);

@@ -73,7 +73,8 @@ namespace TaskFlow.Tests
             using var h = new Harness();
             var screen = SignIn(h, "bart", "bart123");
             Assert.Contains(Pool, screen);
-            screen = h.Run("tap Filter", "tap switchChkBookingLinked", "tap Apply");
+            // The filter drops the open pool group, so the remaining first group opens.
+            screen = h.Run($"tap {Pool}", "tap Filter", "tap switchChkBookingLinked", "tap Apply");
             Assert.Contains("Badminton", screen);
             Assert.DoesNotContain(Pool, screen);
         }

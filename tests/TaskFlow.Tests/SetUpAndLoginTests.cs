@@ -39,7 +39,7 @@ namespace TaskFlow.Tests
             // A new install on the same phone: the app's settings are gone, the config file on the storage stays.
             h.Run("pause");
             File.Delete(Path.Combine(h.DataDir, "properties.json"));
-            Assert.Contains("alert \"Load configuration\"", h.Run("restart"));
+            Assert.Contains("alert \"Load configuration\": A saved configuration was found. Do you want to load it?", h.Run("restart"));
             screen = h.Run("answer OK");
             Assert.Contains($"entry EntryWebShopUrl: \"{h.Url}\"", screen);
             Assert.Contains("entry EntryWebShopId: \"1001\"", screen);
@@ -60,6 +60,10 @@ namespace TaskFlow.Tests
                 Assert.StartsWith("page: PreferencesPage", screen);
                 Assert.Contains("toast: " + toast, screen);
             }
+            // A failed Connect from the login page leaves signing in with the connected shop.
+            h.Connect();
+            h.Run("tap Configuration", "type EntryWebShopUrl http://127.0.0.1:9/", "tap Connect", "back");
+            Assert.Contains("button: Skip", h.Run("type EntryUser anna", "type EntryPassword anna123", "tap ButtonLogin"));
         }
 
         [Fact]
@@ -132,6 +136,9 @@ namespace TaskFlow.Tests
             h.Run("back");
             Assert.Contains("opened: android.intent.action.VIEW", h.Run("menu", "item ListSideMenu 7"));
             Assert.Contains("button: Skip", h.Run("menu", "tap App tour"));
+            // Left with Back, the tour opens again, from the menu and after About's help.
+            Assert.Contains("button: Skip", h.Run("back", "menu", "tap App tour"));
+            Assert.Contains("button: Skip", h.Run("back", "menu", "tap ABOUT US", "tap help", "back", "menu", "tap App tour"));
             Assert.StartsWith("page: AddNewTaskPage", h.Run("tap Skip", "menu", "tap Add new task"));
         }
 
@@ -177,6 +184,8 @@ namespace TaskFlow.Tests
             // The stored password no longer signs in once it has been changed.
             ChangePassword(h, "anna123", "new1", "new1");
             Assert.StartsWith("page: LoginPage", h.Run("pause", "resume"));
+            // With nobody signed in, resuming (and its notification pull) does not crash the app.
+            Assert.DoesNotContain("error:", h.Run("pause", "resume"));
             Assert.StartsWith("page: LoginPage", h.Run("restart"));
         }
     }

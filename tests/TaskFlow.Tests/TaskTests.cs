@@ -199,18 +199,21 @@ namespace TaskFlow.Tests
             Assert.Contains("label labelBookingInfo (tap): R-1002", s);
             Assert.Contains("toolbar: [Home]\n", s + "\n");
             Assert.Contains("page: RentalDetailPage \"Rental R-1002\"", h.Run("tap labelBookingInfo"));
+            // Back from a linked page the detail listens again: the employee block opens the employee choice.
+            Assert.StartsWith("page: SelectEmployeePage", h.Run("back", "tap employeeInfo"));
 
             h.Run("back", "back", "tap " + Day(0));
             MyTasksOff(h);
-            s = h.Run("item list 0", "type entryComment Ladder is in room 3", "tap buttonComment");
-            Assert.Contains("label labelBookingInfo (tap): RES-24101 Badminton", s);
+            Assert.Contains("label labelBookingInfo (tap): RES-24101 Badminton", h.Run("item list 0"));
+            Assert.Contains("page: BookingDetailPage \"RES-24101\"", h.Run("tap labelBookingInfo"));
+            s = h.Run("back", "type entryComment Ladder is in room 3", "tap buttonComment");
+            Assert.Contains("label stackCommentTitleTasks: Comments (3)", s);
             // Newest first; only her own comments can be edited.
             Assert.Matches("Ladder is in room 3(.|\n)*I will bring the ladder(.|\n)*The spare net is in storage room 2", s);
             Assert.DoesNotContain("image d9e0f1a2-0001-4000-8000-000000000002 [ic_edit.png]", s);
             Assert.Contains("image d9e0f1a2-0001-4000-8000-000000000001 [ic_edit.png]", s);
-            Assert.Contains("page: BookingDetailPage \"RES-24101\"", h.Run("tap labelBookingInfo"));
 
-            h.Run("back", "back");
+            h.Run("back");
             DeleteOnServer(h, Inspection);
             s = h.Run("item list 1");
             Assert.Contains("alert \"Error\": Task not found.", s);

@@ -66,7 +66,7 @@ namespace TaskFlow.Tests
             Assert.Contains("page: PopUpUpdate", screen);
             Assert.Contains("button btnUpdateLater: Update later", screen);
             screen = h.Run("tap btnUpdateNow");
-            Assert.Contains("opened: android.intent.action.INSTALL_PACKAGE content://", screen);
+            Assert.Contains("opened: android.intent.action.INSTALL_PACKAGE content://bellera.briritro.taskflow.com.package.name.provider/taskflow/", screen);
             var package = Assert.Single(Directory.GetFiles(Path.Combine(h.DataDir, "sdcard", "Download", "taskflow")));
             Assert.Equal("TaskFlow-Android 1.7.0.0 (2)\n", File.ReadAllText(package));
 

@@ -328,22 +328,24 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // is opened, and tapping the open group changes nothing.
             if (_prevExpIndex == index) return;
 
-            _oModel.ActivitiesList[_prevExpIndex].Expanded = false;
-            _oModel.ActivitiesList[index].Expanded = true;
-            _prevExpIndex = index;
-
             // _selectedGroup holds the group of the last opened item, which may still be expanded.
-            // It is collapsed once and then cleared.
+            // It is collapsed once (before the tapped group opens, as it may be that group; the day
+            // may not have it) and then cleared.
             if (!string.IsNullOrEmpty(TaskflowMainPageViewModel._selectedGroup))
             {
                 var tempList = new List<TaskflowMainPageViewModel.GroupListActivity>(_oModel.ActivitiesList);
                 if (tempList != null)
                 {
                     var prevIndex = tempList.FindIndex(a => a.GroupStatus.Equals(TaskflowMainPageViewModel._selectedGroup));
-                    _oModel.ActivitiesList[prevIndex].Expanded = false;
+                    if (prevIndex >= 0)
+                        _oModel.ActivitiesList[prevIndex].Expanded = false;
                 }
                 TaskflowMainPageViewModel._selectedGroup = string.Empty;
             }
+
+            _oModel.ActivitiesList[_prevExpIndex].Expanded = false;
+            _oModel.ActivitiesList[index].Expanded = true;
+            _prevExpIndex = index;
 
             _oModel.UpdateActivitiesList();
         }

@@ -140,6 +140,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 				else
 				{
 					Core.Common.DisplayLoader(true);
+					string oldBaseUrl = ServiceManager.GetInstance().BaseUrl;
 					ServiceManager.GetInstance().BaseUrl = EntryWebShopUrl.Text;
 					string oldWebShopId = Convert.ToString(Core.Properties.GetApplicationProperty("WEBSHOPID", true));
 					string oldPassword = Convert.ToString(Core.Properties.GetApplicationProperty("WEBPASSWORD", true));
@@ -153,6 +154,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 						var response = await Task.Run(() => ValidateService());
 						if (response == null || !response.Success)
 						{
+							// The service goes back to the URL it used before the request.
+							ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
 							// Rolls the stored ID and password back to the values read before the
 							// request. A rollback only happens when an earlier ID existed, so on a
 							// first setup the rejected values stay stored.
@@ -256,8 +259,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					}
 					catch (Exception ex)
 					{
-						// Only the shop ID is restored when an exception is thrown. The password
-						// entered in this attempt stays stored.
+						// Only the service URL and the shop ID are restored when an exception is
+						// thrown. The password entered in this attempt stays stored.
+						ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
 						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
 						Logger.Log("Error in ValidateService : ", ex);
 						Core.Common.DisplayLoader(false);

@@ -333,6 +333,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (_oModel != null)
             {
                 Navigation.PushAsync(new BookingDetailPage(_oModel.TaskDetail.SubjectId));
+                _subscriptionCount++;
 
                 _analytics.Track(EnumAnalytics.TaskDetailpage, "Linking redirection", "Task to Booking");
             }
@@ -353,6 +354,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (sender is LabelExt label)
             {
                 Navigation.PushAsync(new RentalDetailPage(_oModel.TaskDetail.SubjectId));
+                _subscriptionCount++;
 
                 _analytics.Track(EnumAnalytics.TaskDetailpage, "Linking redirection", "Task to Rental");
             }

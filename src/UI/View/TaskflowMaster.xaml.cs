@@ -86,8 +86,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
         internal async void DisplayHelpPage()
         {
+            // The tour is pushed over the current page, which stays the current page.
             Page helpPage = new HelpPage();
-            _currentPageType = helpPage.GetType();
             NavigationPage.SetHasNavigationBar(helpPage, false);
             await Detail.Navigation.PushAsync(helpPage);
         }
@@ -220,6 +220,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					var page = new HelpPage();
 					NavigationPage.SetHasNavigationBar(page, false);
 					await Detail.Navigation.PushAsync(page);
+					// Pushed over the current page, which stays the current page.
+					return;
 				}
 				else if (item.TargetType == typeof(AddNewTaskPage))
 				{

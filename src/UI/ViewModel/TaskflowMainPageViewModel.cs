@@ -344,6 +344,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
                 }
                 groups.Add(newGroup);
             }
+            // A filter may drop the open group; the first group then opens, as on a new load.
+            if (groups.Count > 0 && !groups.Any(g => g.Expanded))
+                groups[0].Expanded = true;
             return groups;
         }
 
