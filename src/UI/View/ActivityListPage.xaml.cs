@@ -329,8 +329,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (_prevExpIndex == index) return;
 
             // _selectedGroup holds the group of the last opened item, which may still be expanded.
-            // It is collapsed once (before the tapped group opens, as it may be that group; the day
-            // may not have it) and then cleared.
+            // It is collapsed once, before the tapped group opens (it may be that same group), and
+            // then cleared; a day without that group has nothing to collapse.
             if (!string.IsNullOrEmpty(TaskflowMainPageViewModel._selectedGroup))
             {
                 var tempList = new List<TaskflowMainPageViewModel.GroupListActivity>(_oModel.ActivitiesList);
