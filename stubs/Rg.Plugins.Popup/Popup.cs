@@ -1,5 +1,6 @@
 // Stand-in for Rg.Plugins.Popup (1.x API): a PopupPage is shown as a modal page of Xamarin.Forms, pushed and
-// popped by PopupNavigation on Application.Current.MainPage's navigation. Only the members the app uses.
+// popped by PopupNavigation on Application.Current.MainPage's navigation; the Android platform stand-in draws it
+// over the page below, which stays shown. Only the members the app uses.
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -171,7 +171,9 @@ namespace TaskFlowServer
             {
                 task.EmployeeId = staff.Id;
                 task.EmployeeName = NameOf(staff);
-                Notify(0, 3, null, new[] { staff.Id }, task: task);
+                // Made by the planner responsible for the task's work group.
+                var planner = D.WorkGroups.FirstOrDefault(g => g.Id == GroupOf(task))?.ResponsibleIds.FirstOrDefault();
+                Notify(0, 3, planner, new[] { staff.Id }, task: task);
             }
             return new M.Common.CommonResponse { Success = true };
         }
@@ -243,7 +245,7 @@ namespace TaskFlowServer
                         InfrastructureId = infra?.Id,
                         InfrastructureCode = infra?.Name,
                         InfrastructureDescription = infra?.Description,
-                        HasAttachments = b.CommentList?.Any(x => x.Attachment != null) ?? false,
+                        HasAttachments = b.CommentList?.Any() ?? false,
                         PlaceId = place?.Id,
                         PlaceName = place?.Name,
                         ActivityId = b.ReservationActivity?.Id,
@@ -509,8 +511,9 @@ namespace TaskFlowServer
                 Name = LoginNameOf(creator) ?? new M.Login.Name { First = "Unknown", Last = "user" },
                 PictureUri = creator == null ? null : $"Employee/{D.Shop.Id}/{creator.Id}"
             };
+            // A notification keeps the task's state it was made with (a seed one takes it at its first answer).
             var task = D.Tasks.FirstOrDefault(t => SameId(t.Id, n.TaskId));
-            if (task != null)
+            if (task != null && n.TaskWorkType == null)
             {
                 var workType = D.WorkTypes.FirstOrDefault(w => w.Id == task.WorkType?.Id);
                 n.WorkType = n.TaskWorkType = workType == null ? null : new M.Login.WorkType { Id = workType.Id, Code = workType.Code, Name = workType.Name };

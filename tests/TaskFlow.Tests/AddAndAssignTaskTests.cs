@@ -114,6 +114,10 @@ namespace TaskFlow.Tests
             Assert.StartsWith("page: UnassignedTaskListPage", s);
             Assert.DoesNotContain("Repair", s);
             Assert.DoesNotContain("Repair", h.Run("tap Refresh"));
+
+            // Bart is told of it, by the planner of the task's work group.
+            h.Run("menu", "item ListSideMenu 10", "answer Yes", "type EntryUser bart", "type EntryPassword bart123", "tap ButtonLogin", "tap Skip");
+            Assert.Matches(@"Repair has been assigned to you by Anna Peeters\.[^\n]*15:00 - 16:00", h.Run("tap Notifications"));
         }
 
         [Fact]

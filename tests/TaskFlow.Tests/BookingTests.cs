@@ -36,11 +36,14 @@ namespace TaskFlow.Tests
             var screen = SignIn(h);
             Assert.StartsWith("page: BookingListPage", screen);
             Assert.Contains("Badminton", Group(screen, Hall));
+            // The comment icon marks a booking with comments.
+            Assert.Contains("image imageComments", Group(screen, Hall));
             Assert.DoesNotContain("Swimming lessons", screen);
 
             screen = h.Run($"tap {Pool}");
             Assert.Contains("Swimming lessons", Group(screen, Pool));
             Assert.DoesNotContain("Badminton", screen);
+            Assert.DoesNotContain("imageComments", screen);
 
             screen = h.Run($"tap {Day(1)}");
             Assert.Contains("Meeting centre - Meeting rooms", screen);

@@ -65,6 +65,12 @@ namespace TaskFlow.Tests
         {
             using var h = new Harness();
             SignIn(h);
+            // A stored notification keeps the status it was made with, though the next pull reads it again.
+            Call(h, HttpMethod.Post, "Task/Status", $"{{\"Id\":\"{Inspection}\",\"Status\":3,\"EmployeeId\":\"{Bart}\"}}");
+            h.Run("pause", "resume");
+            Call(h, HttpMethod.Post, "Task/Status", $"{{\"Id\":\"{Inspection}\",\"Status\":0,\"EmployeeId\":\"{Bart}\"}}");
+            Assert.Contains("The status of Inspection has been changed to Completed by Bart Janssens.", h.Run("pause", "resume", "tap Notifications"));
+            h.Run("back");
             Assert.Contains("\"Success\":true", Call(h, HttpMethod.Delete, $"Task/Delete?TaskId={Inspection}&DeletedByEmployeeId={Bart}"));
 
             // The list pulls as it opens, and the pull flags the earlier rows without waiting: the second opening shows them flagged.

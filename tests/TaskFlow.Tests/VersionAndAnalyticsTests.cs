@@ -62,9 +62,12 @@ namespace TaskFlow.Tests
         {
             using var h = new Harness();
             File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o"));
-            var screen = h.Login();
+            var screen = h.Connect();
             Assert.Contains("page: PopUpUpdate", screen);
             Assert.Contains("button btnUpdateLater: Update later", screen);
+            // Put off, the offer leaves the login page to sign in; the menu offers it again.
+            Assert.StartsWith("page: LoginPage", h.Run("tap btnUpdateLater"));
+            Assert.Contains("page: PopUpUpdate", h.Run("type EntryUser anna", "type EntryPassword anna123", "tap ButtonLogin"));
             screen = h.Run("tap btnUpdateNow");
             Assert.Contains("opened: android.intent.action.INSTALL_PACKAGE content://bellera.briritro.taskflow.com.package.name.provider/taskflow/", screen);
             var package = Assert.Single(Directory.GetFiles(Path.Combine(h.DataDir, "sdcard", "Download", "taskflow")));
@@ -72,7 +75,10 @@ namespace TaskFlow.Tests
 
             // A forced update replaces the app by the update page, whose back key closes the app.
             File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "f"));
+            // A phone that does not allow installs from the app gets its setting opened at the start.
+            File.WriteAllText(Path.Combine(h.DataDir, "unknown_app_installs_denied"), "");
             screen = h.Run("restart");
+            Assert.Contains("opened: android.settings.MANAGE_UNKNOWN_APP_SOURCES package:bellera.briritro.taskflow", screen);
             Assert.StartsWith("page: UpdateApp", screen);
             Assert.Contains("label labelVersion: 1.7.0.0", screen);
             Assert.Contains("(app closed)", h.Run("back"));

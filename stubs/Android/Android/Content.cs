@@ -180,8 +180,11 @@ namespace Android.Content.PM
 
     public class PackageManager : Java.Lang.Object
     {
-        /// <summary>The device setting "install unknown apps" for this app.</summary>
-        public static bool PackageInstallsAllowed { get; set; } = true;
+        /// <summary>
+        /// The device setting "install unknown apps" for this app: allowed, unless the data folder holds a file
+        /// named unknown_app_installs_denied.
+        /// </summary>
+        public static bool PackageInstallsAllowed => !File.Exists(Path.Combine(Android.App.Application.DataDirectory, "unknown_app_installs_denied"));
 
         public class ManifestInfo
         {

@@ -287,7 +287,14 @@ namespace Xamarin.Forms.Platform.Android
         public static void UpdateVisiblePages()
         {
             var now = new List<Page>();
-            Collect(TopPage, now);
+            // A popup is drawn over the page below it, which stays shown.
+            var modals = ModalStack;
+            var firstPopup = modals.Count;
+            while (firstPopup > 0 && modals[firstPopup - 1] is Rg.Plugins.Popup.Pages.PopupPage)
+                firstPopup--;
+            Collect(firstPopup > 0 ? modals[firstPopup - 1] : _application?.MainPage, now);
+            foreach (var popup in modals.Skip(firstPopup))
+                Collect(popup, now);
             foreach (var page in _visible.AsEnumerable().Reverse().Where(p => !now.Contains(p)).ToList())
                 page.SendDisappearing();
             var before = _visible;
