@@ -69,6 +69,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
             if (notificationList == null)
                 return;
 
+            bool isEveryItemHandled = true;
             try
             {
                 foreach (var employeeNotification in notificationList)
@@ -94,7 +95,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
                         ModificationDate = employeeNotification.ModificationDate,
                         Status = employeeNotification.Status,
                         Type = employeeNotification.Type,
-                        EmployeeId = employeeNotification.CreatedBy.Id,
+                        EmployeeId = employeeNotification.CreatedBy?.Id,
                         CreatedBy = employeeNotification.CreatedBy != null ? employeeNotification.CreatedBy.Name.First + " " + employeeNotification.CreatedBy.Name.Last : string.Empty,
                         CustomerName = employeeNotification.CustomerName != null ? employeeNotification.CustomerName.CustomerFullName : string.Empty,
                         WorkType = employeeNotification.WorkType?.Name,
@@ -105,7 +106,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
                         InfrastructureName = employeeNotification.InfrastructureName,
                         IsRead = 0,
                         IsDeleted = employeeNotification.Type == 2 ? 1 : 0,
-                        PictureUri = employeeNotification.CreatedBy.PictureUri,
+                        PictureUri = employeeNotification.CreatedBy?.PictureUri,
                         CustomerPictureUri = employeeNotification.CustomerPictureUri,
                         ReservationIsOptional = employeeNotification.ReservationIsOptional
                     };
@@ -113,7 +114,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
                     // A reservation with Type 0 takes its letter from the customer name; all other
                     // cases use the creator's name. An empty name falls back to the first letter
                     // of UnknownUser. The letter is upper-cased before it picks the circle colour.
-                    notification.InitialLetter = employeeNotification.NotificationType.Equals(NotificationType.Reservation.GetDescription()) && employeeNotification.Type == 0 ? (!string.IsNullOrEmpty(notification.CustomerName) ? notification.CustomerName.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1)).ToUpper() : (!string.IsNullOrEmpty(notification.CreatedBy) ? notification.CreatedBy.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1)).ToUpper();
+                    notification.InitialLetter = employeeNotification.NotificationType.Equals(NotificationType.Reservation.GetDescription()) && employeeNotification.Type == 0 ? (!string.IsNullOrWhiteSpace(notification.CustomerName) ? notification.CustomerName.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1)).ToUpper() : (!string.IsNullOrWhiteSpace(notification.CreatedBy) ? notification.CreatedBy.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1)).ToUpper();
                     notification.ProfileColor = Common.GetCircleColor(notification.InitialLetter);
 
                     // A skipped item does not set _shouldUpdateSyncTime, so a pass that only skips
@@ -123,9 +124,9 @@ namespace BELLERA.BRIRITRO.TaskFlow
                         continue;
                     }
 
-                    _notificationDb.SaveNotification(notification);
-                    // Runs after the save. It flags the matching task or booking rows as deleted
-                    // in the store.
+                    // Waits for the save, so a deletion notice read in the same pass flags the
+                    // matching task or booking rows after their own copies are stored.
+                    _notificationDb.SaveNotification(notification)?.Wait();
                     FlagDeletedNotification(notification);
                     _shouldUpdateSyncTime = true;
 
@@ -145,8 +146,9 @@ namespace BELLERA.BRIRITRO.TaskFlow
             }
             catch (Exception ex)
             {
-                // An exception ends the loop and the remaining items are not stored. The
-                // main-thread block below still runs and advances LastSyncDate.
+                // An exception ends the loop and the remaining items are not stored, so
+                // LastSyncDate stays and the next pull asks for the same window again.
+                isEveryItemHandled = false;
                 Logger.Log("Error in GetListData : ", ex);
             }
 
@@ -170,11 +172,14 @@ namespace BELLERA.BRIRITRO.TaskFlow
 
                 // Saves the time taken before the request. Items created while the request was in
                 // flight then fall inside the next window.
-                bool isSuccess = Core.Properties.SetApplicationProperty("LastSyncDate", currentTime, false);
-
-                if (!isSuccess)
+                if (isEveryItemHandled)
                 {
-                    App.EventLogManager.AddLog(TracingEvent.EXCEPTION, "Notification from date:" + currentTime.ToString());
+                    bool isSuccess = Core.Properties.SetApplicationProperty("LastSyncDate", currentTime, false);
+
+                    if (!isSuccess)
+                    {
+                        App.EventLogManager.AddLog(TracingEvent.EXCEPTION, "Notification from date:" + currentTime.ToString());
+                    }
                 }
 
                 _notificationDb.DeleteOlderNotification();
@@ -216,7 +221,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
         private bool ShouldStoreInDB(Notification notification)
         {
             // Notifications the user created are never stored.
-            if (notification.EmployeeId.Equals(App.Employee.EmployeeId))
+            if (Equals(notification.EmployeeId, App.Employee.EmployeeId))
             {
                 return false;
             }

@@ -127,9 +127,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
                 screenName = HomePage.BOOKINGS.ToString();
             }
 
-            // Sets the resource culture from the HomePage description. An empty name falls back to
-            // BOOKINGS.
-            AppResource.Culture = CultureInfo.CreateSpecificCulture(((HomePage)Enum.Parse(typeof(HomePage), screenName)).GetDescription());
+            // Stores the HomePage name as the home screen. An empty name falls back to BOOKINGS.
+            Properties.SetApplicationProperty("HOMESCREEN", ((HomePage)Enum.Parse(typeof(HomePage), screenName)).ToString());
         }
 
 
@@ -360,9 +359,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
         /// </summary>
         /// <returns>The cultural info.</returns>
         public static CultureInfo GetCulturalInfo() {
-            // A missing LANGUAGE property gives an empty string, which makes Enum.Parse throw. No
-            // default is applied here, unlike in GetLanguageIDForService.
-            var selectedLanguage = Convert.ToString(Properties.GetApplicationProperty("LANGUAGE"));
+            // English is used when no LANGUAGE property is stored, as in GetLanguageIDForService.
+            var selectedLanguage = Convert.ToString(Properties.GetApplicationProperty("LANGUAGE") ?? Language.English);
             string stringLanguage = ((Language)Enum.Parse(typeof(Language), selectedLanguage, true)).GetDescription();
 
             // The description "en-EN" is replaced by the neutral "en" culture before the
@@ -593,7 +591,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
             var workGrp = JsonConvert.DeserializeObject<GetWorkGroupResponse>(isFromUnAssignedFilter? Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned", true)) : Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
             // Only groups where the current employee's id appears among the responsibles are
             // considered. A group yields one entry for each matching responsible.
-            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Contains(BELLERA.BRIRITRO.TaskFlow.UI.View.App.Employee.EmployeeId)),
+            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Equals(BELLERA.BRIRITRO.TaskFlow.UI.View.App.Employee.EmployeeId)),
                 (workGroup, responsibility) => new
                 {
                     workGroup
@@ -610,7 +608,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
         public static bool IsWorkGroupSelected(this string workgroupId, bool isFromUnAssigned = false) {
             bool isSelected = false;
             var workGrp = JsonConvert.DeserializeObject<GetWorkGroupResponse>(isFromUnAssigned?Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned", true)) : Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
-            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Contains(
+            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Equals(
                 BELLERA.BRIRITRO.TaskFlow.UI.View.App.Employee.EmployeeId)),
                 (workGroup, responsibility) => new {
                     workGroup
@@ -626,7 +624,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
         public static bool IsWorkGroupAssigned(this string workgroupId) {
             bool isWorkgoupAssigned = false;
             var workGrp = JsonConvert.DeserializeObject<GetWorkGroupResponse>(Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
-            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Contains(
+            foreach (var workGroup in workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Equals(
                 BELLERA.BRIRITRO.TaskFlow.UI.View.App.Employee.EmployeeId)),
                 (workGroup, responsibility) => new {
                     workGroup
@@ -650,7 +648,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
                     return false;
                 }
                 var workGrp = JsonConvert.DeserializeObject<GetWorkGroupResponse>(isFromUnAssigned ?Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned",true)): Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
-                int workGroupCount = workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Contains(
+                int workGroupCount = workGrp.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Equals(
                 BELLERA.BRIRITRO.TaskFlow.UI.View.App.Employee.EmployeeId)),
                 (workGroup, responsibility) => new {
                     workGroup

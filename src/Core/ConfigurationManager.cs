@@ -40,6 +40,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                _config = null;
             }
 
             return _config;

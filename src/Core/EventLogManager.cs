@@ -68,6 +68,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         /// <param name="message">details event info, server endpoint, view action detials, etc ...</param>
         public void AddLog(TracingEvent evenName, string message)
         {
+            if (!IsStartTracingEvents) return;
             string _logMessage = $"{DateTime.Now.ToString("HH:mm:ss.fff")} | {ExtensionMethod.GetDescription(evenName)} | {message}";
             WriteDataToFile(_logMessage);
         }

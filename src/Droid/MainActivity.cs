@@ -95,7 +95,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SetCustomKey("com.google.firebase.crashlytics.mapping_file_id", "1.0");
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SetUserId("Android");
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SendUnsentReports();
-            if (!PackageManager.CanRequestPackageInstalls())
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 26 && !PackageManager.CanRequestPackageInstalls())
             {
                 StartActivity(new Intent(Android.Provider.Settings.ActionManageUnknownAppSources,
                       Android.Net.Uri.Parse("package:" + Android.App.Application.Context.PackageName)));

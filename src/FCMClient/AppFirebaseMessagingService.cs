@@ -18,12 +18,11 @@ namespace FCMClient
     public class AppFirebaseMessagingService : FirebaseMessagingService
     {
         const string TAG = "MyFirebaseMsgService";
-        // Only messages that carry a notification part can be handled, because the body is read
-        // from it and again when the notification is built.
+        // A message with only a data part has no notification part, so it gets no title or body.
         public override void OnMessageReceived(RemoteMessage message)
         {
             Log.Debug(TAG, "From: " + message.From);
-            var body = message.GetNotification().Body;
+            var body = message.GetNotification()?.Body;
             Log.Debug(TAG, "Notification Message Body: " + body);
             SendNotification(message);
         }
@@ -39,14 +38,14 @@ namespace FCMClient
         {
             Xamarin.Forms.MessagingCenter.Send("Android", "UpdateNotification", "1");
 
-            string messageBody = remoteMessage.GetNotification().Body;
-            // The Data indexer throws if EntityId, NotificationType, SubNotificationType or
-            // NotificationId is absent, so the sender must always include all four.
-            string EntityId = remoteMessage.Data["EntityId"];
-            string NotificationType = remoteMessage.Data["NotificationType"];
-            string SubNotificationType = remoteMessage.Data["SubNotificationType"];
-            string messageTitle = remoteMessage.GetNotification().Title;
-            string NotificationId = remoteMessage.Data["NotificationId"];
+            string messageBody = remoteMessage.GetNotification()?.Body;
+            // EntityId, NotificationType, SubNotificationType or NotificationId is null when the
+            // sender leaves it out.
+            remoteMessage.Data.TryGetValue("EntityId", out string EntityId);
+            remoteMessage.Data.TryGetValue("NotificationType", out string NotificationType);
+            remoteMessage.Data.TryGetValue("SubNotificationType", out string SubNotificationType);
+            string messageTitle = remoteMessage.GetNotification()?.Title;
+            remoteMessage.Data.TryGetValue("NotificationId", out string NotificationId);
 
             Intent intent = new Intent(this, typeof(BELLERA.BRIRITRO.TaskFlow.Droid.MainActivity));
 
@@ -65,9 +64,9 @@ namespace FCMClient
                 intent.PutExtra(key, remoteMessage.Data[key]);
             }
 
-            // All notifications share one request code, so each new PendingIntent can stand in for
-            // the previous one; OneShot lets it fire only once.
-            var pendingIntent = PendingIntent.GetActivity(this, BELLERA.BRIRITRO.TaskFlow.Droid.MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot); 
+            // Each notification gets its own request code, so its PendingIntent keeps its own
+            // extras; OneShot lets it fire only once.
+            var pendingIntent = PendingIntent.GetActivity(this, System.Environment.TickCount, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
             var notificationManager = NotificationManagerCompat.From(this);
             var builder = new NotificationCompat.Builder(this, BELLERA.BRIRITRO.TaskFlow.Droid.MainActivity.CHANNEL_ID);
 

@@ -388,7 +388,7 @@ namespace Firebase.RemoteConfig
 
         public System.Threading.Tasks.Task FetchAsync() => System.Threading.Tasks.Task.CompletedTask;
 
-        public Android.Gms.Tasks.Task FetchAndActivate() => new Android.Gms.Tasks.Task(new Java.Lang.Boolean(true));
+        public System.Threading.Tasks.Task ActivateAsync() => System.Threading.Tasks.Task.CompletedTask;
 
         public string GetString(string key)
         {

@@ -67,6 +67,7 @@ namespace TaskFlowServer
         public string Function { get; set; }
         public string Phone1 { get; set; }
         public string Phone2 { get; set; }
+        public string Phone3 { get; set; }
         public List<string> WorkTypeIds { get; set; } = new();
         public List<string> SkillIds { get; set; } = new();
         public List<int> NotificationTypes { get; set; } = new();

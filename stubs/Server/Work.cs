@@ -504,7 +504,8 @@ namespace TaskFlowServer
         {
             n.NotificationType = ((NotificationType)n.Kind).GetDescription();
             var creator = Emp(n.CreatedById);
-            n.CreatedBy = new M.Login.Employee
+            // A notification the service made by itself names no creator.
+            n.CreatedBy = n.CreatedById == null ? null : new M.Login.Employee
             {
                 Id = n.CreatedById,
                 EmployeeId = n.CreatedById,

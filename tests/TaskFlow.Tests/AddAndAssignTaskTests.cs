@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace TaskFlow.Tests
@@ -8,9 +9,9 @@ namespace TaskFlow.Tests
         static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
 
         /// <summary>Signs the planner in and fills step 1: work type Repair, the day's from/to times.</summary>
-        static Harness StepOne(int day, string from, string to)
+        static Harness StepOne(int day, string from, string to, string dataFile = null)
         {
-            var h = new Harness();
+            var h = new Harness(dataFile);
             h.Login();
             h.Run("tap Skip", "menu", "item ListSideMenu 3", "tap LayWorkType", "item listWorkType 0", "tap imgSave",
                 "tap LayFrom", $"answer {Day(day)}", $"answer {from}", "tap LayTo", $"answer {Day(day)}", $"answer {to}");
@@ -20,13 +21,28 @@ namespace TaskFlow.Tests
         [Fact]
         public void AddTaskWithWizardSavesItAndOpensIt()
         {
-            using var h = StepOne(3, "10:00", "12:00");
+            // Bart has no first phone number but a second and a third; Dana, who can do the work too, has an empty name.
+            var data = Harness.Seed(d =>
+            {
+                var bart = d["Employees"][1];
+                bart["Phone1"] = null;
+                bart["Phone3"] = "+32 16 11 22 09";
+                var dana = d["Employees"][3];
+                dana["Employee"]["Name"] = new JObject { ["First"] = "", ["Last"] = "" };
+                ((JArray)dana["WorkTypeIds"]).Add("wt-repair");
+                ((JArray)dana["SkillIds"]).Add("sk-lowvoltage");
+            });
+            using var h = StepOne(3, "10:00", "12:00", data);
             h.Run("tap LayLang", "answer Dutch", "type editorComment Fix the door", "tap Next");
             Assert.Contains("LV-Low voltage", h.Run("item listSkills 0"));
-            var s = h.Run("tap Next", "type searchItems bart");
+            var s = h.Run("tap Next");
+            Assert.Contains("(tap) | U |", s);
+            s = h.Run("type searchItems bart");
             Assert.Contains("Bart Janssens", s);
             Assert.DoesNotContain("Anna Peeters", s);
-            Assert.Contains("+32 470 11 22 02", h.Run("tap LayInitial"));
+            s = h.Run("tap LayInitial");
+            Assert.Contains("+32 470 11 22 02", s);
+            Assert.Contains("+32 16 11 22 09", s);
             h.Run("back", "item listEmployees 0");
             s = h.Run("tap Next");
             Assert.Contains("Task summary", s);

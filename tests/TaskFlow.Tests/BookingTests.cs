@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using TaskFlow.Device;
 using Xunit;
@@ -146,6 +147,17 @@ namespace TaskFlow.Tests
         }
 
         [Fact]
+        public void CommentOfAFormerEmployeeShowsWithoutAPhoto()
+        {
+            // The service has no photo of the employee who wrote the booking's comment.
+            using var h = new Harness(Harness.Seed(d => d["Bookings"][0]["CommentList"][0]["EmployeeId"] = "6f1c2a10-0009-4c1e-9a01-000000000009"));
+            SignIn(h);
+            var screen = h.Run("item listBooking 0");
+            Assert.Contains("Comments (1)", screen);
+            Assert.Contains("The club brings its own rackets.", screen);
+        }
+
+        [Fact]
         public void BookingDetailHidesWhatTheEmployeeMayNotSee()
         {
             using var h = new Harness();
@@ -178,6 +190,9 @@ namespace TaskFlow.Tests
                 Assert.Contains(text, screen);
             Assert.StartsWith("page: TaskDetailPage", h.Run("tap Set-up"));
             Assert.StartsWith("page: BookingDetailPage \"RES-24102\"", h.Run("back", "tap Swimming lessons"));
+            // Back from each linked page the rental is loaded again.
+            Assert.StartsWith("page: RentalDetailPage", h.Run("back"));
+            Assert.Equal(3, Regex.Matches(h.Logcat(), "Res call : \\{\"Result\":\\{\"Id\":\"e4f5a6b7-0001").Count);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Loader;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +43,23 @@ namespace TaskFlow.Tests
             foreach (var command in commands)
                 Screen = Phone.Run(command);
             return Screen;
+        }
+
+        /// <summary>A copy of the server's seed data with the given changes, in a temporary file.</summary>
+        public static string Seed(Action<JObject> change)
+        {
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+            change(data);
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToString());
+            return file;
+        }
+
+        /// <summary>The app's console output so far.</summary>
+        public string Logcat()
+        {
+            using var stream = new FileStream(Path.Combine(DataDir, "logcat.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            return new StreamReader(stream).ReadToEnd();
         }
 
         /// <summary>Connects the new install to the server (the shop set-up page).</summary>

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace TaskFlow.Tests
@@ -7,7 +8,9 @@ namespace TaskFlow.Tests
     public class NotificationTests
     {
         const string Inspection = "c2d1e7a0-0003-4b7e-8f00-000000000003";
+        const string Repair = "c2d1e7a0-0001-4b7e-8f00-000000000001";
         const string InspectionNote = "a1000000-0005-4000-8000-000000000005";
+        const string Anna = "6f1c2a10-0001-4c1e-9a01-000000000001";
         const string Bart = "6f1c2a10-0002-4c1e-9a01-000000000002";
         const string Dana = "6f1c2a10-0004-4c1e-9a01-000000000004";
 
@@ -45,7 +48,12 @@ namespace TaskFlow.Tests
         [InlineData(false)]
         public void PullStoresOthersNotificationsAndKeepsThemAfterRestart(bool remember)
         {
-            using var h = new Harness();
+            // The first notice, made by the service itself, names no creator.
+            using var h = new Harness(Harness.Seed(d => ((JArray)d["Notifications"]).Insert(0, new JObject
+            {
+                ["Id"] = "a1000000-0009-4000-8000-000000000009", ["Kind"] = 0, ["Type"] = 1, ["TaskId"] = Inspection,
+                ["EmployeeIds"] = new JArray(Anna), ["NotificationDate"] = "@now-0.5", ["TaskCreationDate"] = "@D-2T09:00"
+            })));
             SignIn(h, remember);
             Assert.True(HasNotification(h));
 
@@ -56,7 +64,8 @@ namespace TaskFlow.Tests
             // Anna's own booking comment is never stored; the task notice addressed to her comes with or without
             // "remember me", since the pull asks for the signed-in employee's notifications.
             Assert.Contains("The status of Inspection has been changed to To do by Bart Janssens.", screen);
-            Assert.Equal(3, Regex.Matches(screen, @"^  \[\d+\]", RegexOptions.Multiline).Count);
+            Assert.Contains("U | The status of Inspection has been changed to To do by .", screen);
+            Assert.Equal(4, Regex.Matches(screen, @"^  \[\d+\]", RegexOptions.Multiline).Count);
             Assert.False(HasNotification(h));
         }
 
@@ -131,6 +140,12 @@ namespace TaskFlow.Tests
             screen = h.Run("notification 1");
             Assert.StartsWith("page: TaskDetailPage \"Inspection\"", screen);
             Assert.DoesNotContain("notification 1:", screen);
+
+            // A message with only data, and one without a notification id, are posted too; each opens its own task.
+            screen = h.Run("back", $"push EntityId={Repair} NotificationType=0 SubNotificationType=1 NotificationId=n2", $"push title=Task body=Again EntityId={Inspection} NotificationType=0 SubNotificationType=1");
+            Assert.Contains("notification 2: Task - Again", screen);
+            Assert.StartsWith("page: TaskDetailPage \"Inspection\"", h.Run("notification 2"));
+            Assert.StartsWith("page: TaskDetailPage \"Repair\"", h.Run("back", "notification 1"));
         }
 
         [Theory]

@@ -17,22 +17,6 @@ namespace TaskFlow.Tests
 
         static string OpenSettings(Harness h, string pin = "1234") => h.Run("menu", "tap SETTINGS", "type entryPIN " + pin, "tap btnOk");
 
-        /// <summary>A copy of the server's seed data with one change, in a temporary file.</summary>
-        static string Seed(Action<JObject> change)
-        {
-            var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-            change(data);
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, data.ToString());
-            return file;
-        }
-
-        static string Logcat(Harness h)
-        {
-            using var stream = new FileStream(Path.Combine(h.DataDir, "logcat.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            return new StreamReader(stream).ReadToEnd();
-        }
-
         [Fact]
         public void SettingsAskTheShopPinAndChangePinSetsTheNextOne()
         {
@@ -59,7 +43,7 @@ namespace TaskFlow.Tests
         [Fact]
         public void ShopWithoutPinOpensSettingsAtOnceAndOffersANewPin()
         {
-            var file = Seed(data => data["Shop"]["Configurations"][0]["Config"]["SettingAuthPin"] = "");
+            var file = Harness.Seed(data => data["Shop"]["Configurations"][0]["Config"]["SettingAuthPin"] = "");
             using var h = new Harness(file);
             SignIn(h);
             var screen = h.Run("menu", "tap SETTINGS");
@@ -116,7 +100,7 @@ namespace TaskFlow.Tests
             var screen = h.Run("answer Dutch");
             Assert.StartsWith("page: SettingsPage \"Instellingen\"", screen);
             Assert.Contains("label languageValue: Nederlands", screen);
-            Assert.Contains("\"LanguageCode\":\"nl-NL\"", Logcat(h));
+            Assert.Contains("\"LanguageCode\":\"nl-NL\"", h.Logcat());
             screen = h.Run("menu", "item ListSideMenu 8");
             Assert.Contains("image imageHelp1 [nl_screen_1.jpg]", screen);
             Assert.Contains("image imageHelp5 [nl_screen_5.jpg]", screen);
@@ -125,14 +109,20 @@ namespace TaskFlow.Tests
         [Fact]
         public void CurrencyAndSeparatorChangeHowAmountsAreShown()
         {
-            var file = Seed(data => data["Bookings"][0]["TotalAmount"] = "1250");
+            var file = Harness.Seed(data =>
+            {
+                data["Bookings"][0]["TotalAmount"] = "1250";
+                data["Bookings"][0]["ReservationArticleSales"][0]["Amount"] = "1234.5";
+            });
             using var h = new Harness(file);
             SignIn(h);
             OpenSettings(h);
             h.Run("tap Currency", "tap layoutGBP", "tap layoutDot", "tap Apply");
             Assert.Contains("image imageGBP [icn_checked.png]", h.Run("tap Currency"));
             h.Run("back", "back");
-            Assert.Contains("label: £1.250", h.Run("item listBooking 0"));
+            var screen = h.Run("item listBooking 0");
+            Assert.Contains("label: £1.250", screen);
+            Assert.Contains("£1.234,50", screen);
 
             OpenSettings(h);
             h.Run("tap Currency", "tap layoutEuro", "tap layoutSepNone", "tap Apply", "back");

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace TaskFlow.Tests
@@ -109,6 +110,19 @@ namespace TaskFlow.Tests
         }
 
         [Fact]
+        public void FiltersOfAPlannerListedTwiceKeepEachWorkGroupOnce()
+        {
+            // Anna is named twice among the planners of Maintenance.
+            using var h = new Harness(Harness.Seed(d => ((JArray)d["WorkGroups"][0]["ResponsibleIds"]).Add("6f1c2a10-0001-4c1e-9a01-000000000001")));
+            OpenTasks(h);
+            h.Run("tap Filter", "tap Apply", "menu", "item ListSideMenu 2", "tap Filter", "tap Apply");
+            var s = h.Run("menu", "item ListSideMenu 10", "answer Yes", "type EntryUser anna", "type EntryPassword anna123", "tap ButtonLogin");
+            Assert.DoesNotContain("page: LoginPage", s);
+            s = h.Run("tap Skip", "menu", "tap TASKS", "tap Filter");
+            Assert.Single(Regex.Matches(s, "Maintenance"));
+        }
+
+        [Fact]
         public void SearchNarrowsTheLoadedTasksAndOpensADetail()
         {
             using var h = new Harness();
@@ -123,6 +137,17 @@ namespace TaskFlow.Tests
             Assert.Contains("label: No results found", s);
             Assert.Equal("10:00", Rows(h.Run("type searchItems Anna")));
             Assert.Contains("page: TaskDetailPage \"Inspection\"", h.Run("item listTasks 0"));
+        }
+
+        [Fact]
+        public void SearchOfAnOperatorMatchesATaskWithoutWorkGroup()
+        {
+            // Repair belongs to no work group; Bart, an operator, sees his repair of today.
+            using var h = new Harness(Harness.Seed(d => d["WorkTypes"][0]["WorkGroupId"] = null));
+            h.Login("bart", "bart123");
+            var s = h.Run("tap Skip", "menu", "tap TASKS", "tap Search", "type searchItems net on court");
+            Assert.Contains("page: SearchPage", s);
+            Assert.Equal("08:00", Rows(s));
         }
 
         [Fact]
@@ -144,6 +169,8 @@ namespace TaskFlow.Tests
             Assert.Contains("label labelMonth: " + today.AddMonths(1).ToString("MMM yyyy"), s);
             Assert.DoesNotContain("image " + today, s);
             Assert.Contains("image " + today, h.Run("tap labelPrev"));
+            // Today fetches the current month's tasks, from another month too.
+            Assert.Contains("image " + today, h.Run("tap labelNext", "tap LblToday"));
 
             // Tomorrow's own rental task, or yesterday's completed group task on the last days of a month.
             var offset = today.AddDays(1).Month == today.Month ? 1 : -1;
@@ -174,6 +201,11 @@ namespace TaskFlow.Tests
             h.Run("type entryComment First note, corrected", "tap buttonUpdate");
             s = h.Run("back", "item list 0");
             Assert.Contains("label: First note, corrected\nlabel: Edited", s);
+
+            // Marked done, the page still shows a new comment; the edit page's back key closes only that page.
+            s = h.Run("tap labelStatus", "type entryComment Second note", "tap buttonComment");
+            Assert.Contains("label stackCommentTitleTasks: Comments (2)", s);
+            Assert.StartsWith("page: TaskDetailPage", h.Run("tap Edit", "back", "answer Yes"));
 
             s = h.Run("tap Edit");
             Assert.Contains("page: AddNewTaskPage", s);

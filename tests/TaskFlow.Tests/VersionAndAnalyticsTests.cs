@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace TaskFlow.Tests
@@ -15,12 +16,6 @@ namespace TaskFlow.Tests
         /// <summary>The user's last answer to App Center's crash confirmation, as the stand-in recorded it.</summary>
         static string LastConfirmation(Harness h) =>
             ((System.Collections.IEnumerable)h.Phone.Static("Plugins", "Microsoft.AppCenter.Crashes.Crashes", "UserConfirmations")).Cast<object>().Last().ToString();
-
-        static string Logcat(Harness h)
-        {
-            using var stream = new FileStream(Path.Combine(h.DataDir, "logcat.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            return new StreamReader(stream).ReadToEnd();
-        }
 
         [Fact]
         public void AnotherPublishedVersionShowsLatestVersionAndClosesTheApp()
@@ -61,13 +56,22 @@ namespace TaskFlow.Tests
         public void UpdateOfferDownloadsTheReleaseAndAsksToInstallIt()
         {
             using var h = new Harness();
-            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o"));
+            // The document has a field the app does not know, before the ones it reads.
+            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o").Replace("{\"updatefor\"", "{\"notes\":\"Spring release\",\"updatefor\""));
             var screen = h.Connect();
             Assert.Contains("page: PopUpUpdate", screen);
             Assert.Contains("button btnUpdateLater: Update later", screen);
             // Put off, the offer leaves the login page to sign in; the menu offers it again.
             Assert.StartsWith("page: LoginPage", h.Run("tap btnUpdateLater"));
             Assert.Contains("page: PopUpUpdate", h.Run("type EntryUser anna", "type EntryPassword anna123", "tap ButtonLogin"));
+            // A release the service refuses leaves the offer as it was, to try again.
+            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o").Replace("release-token-1", "wrong-token"));
+            Assert.Contains("page: PopUpUpdate", h.Run("restart"));
+            screen = h.Run("tap btnUpdateNow");
+            Assert.Contains("toast: The service is not available.", screen);
+            Assert.Contains("button btnUpdateNow: Update", screen);
+            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o"));
+            h.Run("restart");
             screen = h.Run("tap btnUpdateNow");
             Assert.Contains("opened: android.intent.action.INSTALL_PACKAGE content://bellera.briritro.taskflow.com.package.name.provider/taskflow/", screen);
             var package = Assert.Single(Directory.GetFiles(Path.Combine(h.DataDir, "sdcard", "Download", "taskflow")));
@@ -81,6 +85,8 @@ namespace TaskFlow.Tests
             Assert.Contains("opened: android.settings.MANAGE_UNKNOWN_APP_SOURCES package:bellera.briritro.taskflow", screen);
             Assert.StartsWith("page: UpdateApp", screen);
             Assert.Contains("label labelVersion: 1.7.0.0", screen);
+            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "f").Replace("release-token-1", "wrong-token"));
+            Assert.Contains("toast: The service is not available.", h.Run("restart", "tap btnUpdateNow"));
             Assert.Contains("(app closed)", h.Run("back"));
         }
 
@@ -102,29 +108,37 @@ namespace TaskFlow.Tests
         public void CrashOfTheLastRunIsReportedAsTheUserChooses()
         {
             using var h = new Harness();
-            // The release service refuses a wrong token; the app dies of it on the main thread.
-            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o").Replace("release-token-1", "wrong-token"));
+            // A download address without its quoted parts; the app dies of it on the main thread.
+            File.WriteAllText(Path.Combine(h.DataDir, "firestore.json"), Update(h.Url, "o").Replace("\\\"", ""));
             h.Login();
-            Assert.Contains("error: WebException: The remote server returned an error: (401) Unauthorized.", h.Run("tap btnUpdateNow"));
+            Assert.Contains("error: IndexOutOfRangeException: Index was outside the bounds of the array.", h.Run("tap btnUpdateNow"));
             const string sheet = "action sheet \"TaskFlow closed unexpectedly. Send a crash report?\" [Send] [Always send] [Don't send]";
             Assert.Contains(sheet, h.Run("restart"));
             h.Run("answer Don't send");
             Assert.Equal("DontSend", LastConfirmation(h));
-            Assert.DoesNotContain("sent crash report", Logcat(h));
+            Assert.DoesNotContain("sent crash report", h.Logcat());
 
             h.Run("restart", "tap btnUpdateNow");
             Assert.Contains(sheet, h.Run("restart"));
             h.Run("answer Always send");
             Assert.Equal("AlwaysSend", LastConfirmation(h));
-            Assert.Contains("AppCenterCrashes: sent crash report", Logcat(h));
+            Assert.Contains("AppCenterCrashes: sent crash report", h.Logcat());
         }
 
         [Fact]
         public void ScreensAndSignInReachAnalyticsAndCrashKeys()
         {
-            using var h = new Harness();
+            // Another employee, whose id begins with Bart's, plans a work group: Bart is still an operator.
+            using var h = new Harness(Harness.Seed(d =>
+            {
+                var erik = (JObject)d["Employees"][1].DeepClone();
+                erik["UserName"] = "erik";
+                erik["Employee"]["EmployeeId"] = erik["Employee"]["Id"] = "6f1c2a10-0002-4c1e-9a01-0000000000021";
+                ((JArray)d["Employees"]).Add(erik);
+                d["WorkGroups"][2]["ResponsibleIds"] = new JArray("6f1c2a10-0002-4c1e-9a01-0000000000021");
+            }));
             h.Login("bart", "bart123");
-            var log = Logcat(h);
+            var log = h.Logcat();
             Assert.Contains("FA: Logging event: name=PreferencePage, params=Bundle[]", log);
             Assert.Contains("FA: Logging event: name=LoginPage, params=Bundle[item_id=User Type, item_name=Operator]", log);
             Assert.Contains("FA: Logging event: name=EmployeeName, params=Bundle[item_id=EmployeeName, item_name=Bart Janssens]", log);

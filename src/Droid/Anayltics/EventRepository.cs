@@ -45,12 +45,12 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics
 
                 while (string.IsNullOrEmpty(email))
                 {
-                    System.Threading.Thread.Sleep(1000);
+                    await System.Threading.Tasks.Task.Delay(1000);
                     await remoteConfigurationService.FetchAndActivate();
                     email = remoteConfigurationService.GetString("PUSH_TO_UPDATE_USER_EMAIL");
                     password = remoteConfigurationService.GetString("PUSH_TO_UPDATE_USER_PASSWORD");
                 }
-                var test = authInstance.SignInWithEmailAndPasswordAsync(email, password);
+                await authInstance.SignInWithEmailAndPasswordAsync(email, password);
             }
 
             return await FirestoreService.Instance.Collection("Taskflow").GetCollectionAsync<FireStoreDocument>();

@@ -62,7 +62,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics
         public async Task FetchAndActivate()
         {
             await FirebaseRemoteConfig.Instance.FetchAsync();
-            FirebaseRemoteConfig.Instance.FetchAndActivate();
+            await FirebaseRemoteConfig.Instance.ActivateAsync();
         }
 
         public string GetString(string key)

@@ -19,7 +19,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid.CustomRenderer
         protected override void OnElementChanged(VisualElementChangedEventArgs e)
         {
             base.OnElementChanged(e);
-            if (e.OldElement != null || Element == null) return;
+            if (Element == null) return;
             if (e.OldElement != null) e.OldElement.PropertyChanged -= OnElementPropertyChanged;
             e.NewElement.PropertyChanged += OnElementPropertyChanged;
         }

@@ -32,6 +32,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            MessagingCenter.Unsubscribe<ActivityDetailViewModel, List<DataAccess.Model.Task.TaskDetails>>(this, "ActivityTask");
         }
 
         private void Home_OnClicked(object sender, EventArgs e)

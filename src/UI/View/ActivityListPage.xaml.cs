@@ -270,7 +270,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 // pushed from here, such as the filter, calendar or details pages.
                 _prevExpIndex = 0;
                 _oModel.GetData.Execute(null);
-                listActivity.IsRefreshing = false;
+                Device.BeginInvokeOnMainThread(() => listActivity.IsRefreshing = false);
             });
 
             base.OnAppearing();
@@ -512,10 +512,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
                         StackCalendar.Children.Add(secondframe);
 
-                        // This marks the first date that is not yet in the strip. It is always
-                        // CurrentDate + 7, so later appends start right after the first build when
-                        // calCount is 7.
-                        _lastDateLoaded = CurrentDate.AddDays(7);
+                        // This marks the first date that is not yet in the strip, CurrentDate +
+                        // calCount, so later appends start right after the first build.
+                        _lastDateLoaded = CurrentDate.AddDays(calCount);
 
                         // A month label is inserted only after the last day of a month. It shows
                         // the name of the month that follows.

@@ -144,10 +144,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 bool result = await DisplayAlert(AppResource.Confirmation, AppResource.CancelCreateTask, AppResource.Yes, AppResource.No);
                 if (result)
                 {
-                    // If this page is the only entry on the stack, popping it would leave nothing
-                    // to show, so the app swaps to the home page instead.
-                    if (Navigation.NavigationStack.Count > 1)
-                        await Navigation.PopAsync();
+                    // Shown modally, the page closes as the close button closes it; if it is not
+                    // shown modally, the app swaps to the home page instead.
+                    if (Navigation.ModalStack.Count > 0)
+                        await Navigation.PopModalAsync();
                     else
                         ((App)Application.Current).ChangePage(Common.GetDefaultHomePage());
                     DependencyService.Get<IForceKeyboardDismissalService>().DismissKeyboard();

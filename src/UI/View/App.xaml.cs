@@ -203,9 +203,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             string amtToshow = string.Empty;
             // Worked example with a comma group separator: 1234567 becomes "€1,234,567", and the
             // DOT setting turns it into "€1.234.567". A null or unknown CURRENCY gives no symbol.
-            if (amount.ToString().Contains('.'))
+            // The amount is written with the invariant culture, so its decimal point is a dot.
+            if (amount.ToString(System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
             {
-                string num = amount.ToString().Split('.')[0];
+                double num = Math.Truncate(amount);
                 amtToshow = symbol + string.Format("{0:#,0}", num);
             }
             else
@@ -231,9 +232,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             // The fraction is appended only after the separator replacement above, so its leading
             // comma is never rewritten or stripped. For example, 12.5 ends in ",50".
-            if (amount.ToString().Contains('.'))
+            if (amount.ToString(System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
             {
-                string decims = amount.ToString().Split('.')[1];
+                string decims = amount.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.')[1];
                 // A single fractional digit is padded to two ("5" becomes "50"). Longer fractions
                 // are kept as they are.
                 if (decims.Length == 1)

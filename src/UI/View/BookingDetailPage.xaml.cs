@@ -260,12 +260,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     // is refreshed only in this branch.
                     if (stackCommentList.Children.Count > 0)
                     {
-                        // This branch only runs when BookingDetail was non-null, so the
-                        // dereference here depends on the earlier null checks having produced
-                        // comments; with a null BookingDetail the list holds only the header and
-                        // this still runs.
+                        // The list always holds its header, so this also runs for a booking
+                        // without a comment list, which counts as no comments.
                         stackCommentTitleBooking.Text = AppResource.Comments + " (" +
-                                                        _oModel.BookingDetail.CommentList.Count + ")";
+                                                        (_oModel.BookingDetail?.CommentList?.Count ?? 0) + ")";
                         Xamarin.Forms.View templblComments = stackCommentList.Children[0];
                         stackCommentList.Children.Clear();
                         stackCommentList.Children.Add(templblComments);
@@ -876,9 +874,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             byte[] imageBytes = new byte[0];
             WebClient client = new WebClient();
-            // A synchronous download on the caller's thread; any network or HTTP error is thrown
-            // to the caller. In AddComments that exception aborts the whole comment rebuild.
-            imageBytes = client.DownloadData(new Uri(uri));
+            // A synchronous download on the caller's thread; a network or HTTP error gives an
+            // empty array, so the comment shows the initial instead of a photo.
+            try
+            {
+                imageBytes = client.DownloadData(new Uri(uri));
+            }
+            catch (WebException)
+            {
+            }
             return imageBytes;
         }
 
@@ -889,9 +893,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         /// <returns></returns>
         private CurvedCornersLabel GetNameInitialView(BookingCommentDetail bookingCommentDetail)
         {
-            // Uses the first character of the trimmed name, or of the unknown-user text. A name
-            // made only of spaces trims to empty and Substring throws.
-            string initial = !string.IsNullOrEmpty(bookingCommentDetail.FullName)
+            // Uses the first character of the trimmed name, or of the unknown-user text when the
+            // name is empty or only spaces.
+            string initial = !string.IsNullOrWhiteSpace(bookingCommentDetail.FullName)
                 ? bookingCommentDetail.FullName.Trim().Substring(0, 1)
                 : AppResource.UnknownUser.Trim().Substring(0, 1);
             CurvedCornersLabel shape = new CurvedCornersLabel

@@ -582,9 +582,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
                         StackCalendar.Children.Add(relLayout);
 
-                        // Further days are appended starting 7 days after the selected day. For
-                        // example, a selection of the 10th gives the 17th.
-                        _lastDateLoaded = CurrentDate.AddDays(7);
+                        // Further days are appended starting calCount days after the selected day.
+                        // For example, a selection of the 10th with calCount 7 gives the 17th.
+                        _lastDateLoaded = CurrentDate.AddDays(calCount);
 
                         // A month-name label is inserted after the last day of each month.
                         // StackCalendar therefore mixes day cells with plain labels.

@@ -285,10 +285,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             else if (sender.GetType() == typeof(LabelExt) && ((LabelExt)sender).StyleId == "Today")
             {
-                // Today only rebuilds the grid from the lists already loaded; it does not fetch
-                // again.
+                // Today fetches the current month, as Previous and Next fetch theirs.
                 SelectedDate = DateCalendar = DateTime.Now;
-                GenerateMonthCalendar();
+                CallAPIAndSetData();
             }
             else
             {

@@ -29,9 +29,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             InitializeComponent();
             _oModel = (EditCommentViewModel)BindingContext;
             _analytics = DependencyService.Get<IAnalyticsService>();
-            employeeName.Text = attachment.FullName == string.Empty ? AppResource.UnknownUser : attachment.FullName;
-            // The initial is taken from the displayed name, so an empty FullName yields the first
-            // letter of the UnknownUser text. A name of only spaces would make Substring throw.
+            employeeName.Text = string.IsNullOrWhiteSpace(attachment.FullName) ? AppResource.UnknownUser : attachment.FullName;
+            // The initial is taken from the displayed name, so an empty or blank FullName yields
+            // the first letter of the UnknownUser text.
             SetEmployeeImage(attachment.EmployeeId, employeeName.Text.Trim().Substring(0, 1).ToUpper());
             _oModel.CommentText = attachment.Comment.Trim();
             // Attachment comments use buttonUpdate; the booking button is hidden, and the booking
@@ -45,7 +45,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             MessagingCenter.Subscribe<EditCommentViewModel, bool>(this, "UpdateComment", UpdateComment);
             InitializeComponent();
             _oModel = (EditCommentViewModel)BindingContext;
-            employeeName.Text = comment.FullName == string.Empty ? AppResource.UnknownUser : comment.FullName;
+            employeeName.Text = string.IsNullOrWhiteSpace(comment.FullName) ? AppResource.UnknownUser : comment.FullName;
             SetEmployeeImage(comment.EmployeeId, employeeName.Text.Trim().Substring(0, 1).ToUpper());
             _oModel.CommentText = comment.Comment.Trim();
             buttonUpdate.IsVisible = false;
@@ -75,7 +75,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             Navigation.PopAsync();
         }
 
-        private void SetEmployeeImage(string empId, string intialChar)
+        private async void SetEmployeeImage(string empId, string intialChar)
         {
             // The URL is formed as WSDLURL + "WebShopImageService.svc/Employee/" + WEBSHOPID + "/"
             // + empId, so WSDLURL must end with a slash.
@@ -84,7 +84,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // Without an employee id no request is made and the coloured initial is shown.
             if (!string.IsNullOrEmpty(empId))
             {
-                byPersonImage = GetByteFromUri(uri);
+                byPersonImage = await System.Threading.Tasks.Task.Run(() => GetByteFromUri(uri));
             }
             if (byPersonImage.Length > 0)
             {
@@ -102,8 +102,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         }
 
         /// <summary>
-        /// Synchronous download on the calling thread; any failure, including a bad URI, returns an
-        /// empty array, which selects the initial instead of a photo.
+        /// Synchronous download, run off the UI thread by SetEmployeeImage; any failure, including
+        /// a bad URI, returns an empty array, which selects the initial instead of a photo.
         /// </summary>
         private byte[] GetByteFromUri(string uri)
         {

@@ -31,6 +31,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
                 LblInitial.Text = selectedValue.InitialLetter;
                 LblEmpName.Text = selectedValue.FullName;
+                LblEmpFunction.IsVisible = true;
 
                 if (selectedValue.Function != null && selectedValue.Department == null)
                 {
@@ -48,9 +49,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 }
                 else if (selectedValue.Function == null && selectedValue.Department == null)
                 {
-                    // The label is hidden here but never made visible again in the other branches,
-                    // so a reused cell keeps it hidden after an employee without function or
-                    // department.
+                    // The label is hidden here and shown again above for the next employee bound
+                    // to a reused cell.
                     LblEmpFunction.IsVisible = false;
                 }
 

@@ -215,6 +215,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     catch (Exception ex)
                     {
                         Logger.Log("Error in ValidateService : ", ex);
+                        Common.DisplayLoader(false);
+                        Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
                     }
                 }
             }
@@ -400,7 +402,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             var response = Common.GetWorkGroupResponse(responseWorkType);
             foreach (var responsible in response.WorkGroups.SelectMany(workGroup => workGroup.Responsibles))
             {
-                if (responsible.EmployeeId.Contains(empId))
+                if (responsible.EmployeeId.Equals(empId))
                 {
                     userType = 0;
                     break;

@@ -140,12 +140,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 _placeList = JsonConvert.DeserializeObject<List<Place>>(Convert.ToString(Properties.GetApplicationProperty("Places", false)));
                 _infraList = JsonConvert.DeserializeObject<List<InfrastructureDetails>>(Convert.ToString(Properties.GetApplicationProperty("Infrastructures", false)));
                 // Only on the first load is each place's visibility reset to whether its id is in
-                // PlaceListFromBRIRITRO. Later reloads keep whatever the user has toggled since.
+                // PlaceListFromBRIRITRO, when that list was fetched. Later reloads keep whatever the
+                // user has toggled since.
                 if (_isInitialLoading)
                 {
                     foreach (var x in _placeList)
                     {
-                        x.IsShow = _oModel.PlaceListFromBRIRITRO.Contains(x.Id);
+                        x.IsShow = _oModel.PlaceListFromBRIRITRO?.Contains(x.Id) ?? x.IsShow;
                     }
                     _isInitialLoading = false;
                 }

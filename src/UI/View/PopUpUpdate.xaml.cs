@@ -50,7 +50,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             await PopupNavigation.PopAsync(true);
         }
 
-        private void BtnUpdateNow_Clicked(object sender, EventArgs e)
+        private async void BtnUpdateNow_Clicked(object sender, EventArgs e)
         {
             btnUpdateNow.IsEnabled = false;
             btnUpdateLater.IsEnabled = false;
@@ -75,15 +75,35 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             webClient.Headers.Add("accept", "application/json");
             webClient.Headers.Add("X-API-Token", httpToken);
 
-            var responseContent = webClient.DownloadString(url);
+            try
+            {
+                var responseContent = await webClient.DownloadStringTaskAsync(url);
 
-            var obj = JsonConvert.DeserializeObject<AppCenterResponse>(responseContent);
-            var downloadUrl = new Uri(obj.Download_url);
+                var obj = JsonConvert.DeserializeObject<AppCenterResponse>(responseContent);
+                var downloadUrl = new Uri(obj.Download_url);
 
-            webClient = new WebClient();
-            webClient.DownloadProgressChanged += ProgessChanged;
-            webClient.DownloadFileCompleted += Extract;
-            webClient.DownloadFileAsync(downloadUrl, dirPath + "/" + ApkName);
+                webClient = new WebClient();
+                webClient.DownloadProgressChanged += ProgessChanged;
+                webClient.DownloadFileCompleted += Extract;
+                webClient.DownloadFileAsync(downloadUrl, dirPath + "/" + ApkName);
+            }
+            catch (WebException)
+            {
+                DownloadFailed();
+            }
+        }
+
+        /// <summary>
+        /// The release could not be fetched: the offer is shown again, ready for another try.
+        /// </summary>
+        private void DownloadFailed()
+        {
+            btnUpdateNow.IsEnabled = true;
+            btnUpdateLater.IsEnabled = true;
+            lblSkip.IsEnabled = true;
+            btnUpdateNow.BackgroundColor = Color.FromHex("#1096D9");
+            btnUpdateNow.Text = AppResource.Update;
+            Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
         }
 
         private void ProgessChanged(Object s, DownloadProgressChangedEventArgs e)
@@ -93,6 +113,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
         private void Extract(Object s, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                DownloadFailed();
+                return;
+            }
             btnUpdateNow.Text = AppResource.Installing;
             DependencyService.Get<IFireStoreRepository<FireStoreDocument>>().Install(ApkName);
         }

@@ -184,6 +184,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 								var responseConfiguration = await Task.Run(() => GetConfiguration());
 								if (responseConfiguration == null || !responseConfiguration.Success)
 								{
+									// Rolled back as when the check fails.
+									ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
+									if (oldWebShopId != string.Empty)
+									{
+										Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
+										Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
+									}
 									Core.Common.DisplayLoader(false);
 									Core.Common.ShowToast(responseConfiguration != null ? responseConfiguration.Message : AppResource.ServiceIsNotAvailable);
 									return;
@@ -202,6 +209,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
 							if(response.Result.TaskFlowVersion != null && !response.Result.TaskFlowVersion.Equals("1.6.0.0"))
 							{
+								// Rolled back as when the check fails.
+								ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
+								if (oldWebShopId != string.Empty)
+								{
+									Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
+									Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
+								}
 								Core.Common.ShowToast(AppResource.APIDoesNotMatch, 3);
 								Core.Common.DisplayLoader(false);
 								return;
@@ -259,10 +273,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					}
 					catch (Exception ex)
 					{
-						// Only the service URL and the shop ID are restored when an exception is
-						// thrown. The password entered in this attempt stays stored.
+						// The service URL, the shop ID and the password are restored when an
+						// exception is thrown.
 						ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
 						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
+						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
 						Logger.Log("Error in ValidateService : ", ex);
 						Core.Common.DisplayLoader(false);
 						Core.Common.ShowToast(AppResource.ServiceIsNotAvailable);

@@ -58,7 +58,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         /// <param name="result">\~english Scanner result. \~german Ergebnis scannen.</param>
         public void Handle_OnScanResult(ZXing.Result result)
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 // Assumes the page that pushed this one sits just below it in the stack; with
                 // fewer than two pages this index is out of range.
@@ -119,12 +119,21 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 }
                 else if (lastPage is ParticipantListPage)
                 {
+                    // A frame that arrived before analysing stopped is not looked up again.
+                    if (_scanner == null || !_scanner.IsAnalyzing)
+                        return;
                     try
                     {
                         GetCardResponse objCardResponse = null;
-                        // The raw scanned text is sent as the card key; this request runs
-                        // synchronously on the main thread.
-                        objCardResponse = ServiceManager.GetInstance().HttpRequest<GetCardResponse>(SoapMethod.GetCard, null, Core.HttpMethod.GET, result.Text);
+                        // Analysing stops while the card is looked up, so further frames do not
+                        // send more requests.
+                        if (_scanner != null)
+                        {
+                            _scanner.IsAnalyzing = false;
+                        }
+                        // The raw scanned text is sent as the card key; the request runs off the
+                        // main thread.
+                        objCardResponse = await Task.Run(() => ServiceManager.GetInstance().HttpRequest<GetCardResponse>(SoapMethod.GetCard, null, Core.HttpMethod.GET, result.Text));
 
                         // A null response is treated as the service being unreachable, not as an
                         // unknown card.

@@ -30,8 +30,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             RentalDetailPageViewModel.SetRentalOrderID(rentalId);
             // Both subscriptions are made before the view model exists, so a message sent while
-            // loading is still received; only "BookingData" is renewed in OnAppearing, so "Error"
-            // stays off after the first disappearance.
+            // loading is still received; OnAppearing renews both after a return.
             MessagingCenter.Subscribe<RentalDetailPageViewModel, string>(this, "BookingData", AddRentalData);
             MessagingCenter.Subscribe<RentalDetailPageViewModel, string>(this, "Error", OnErrorInLoadingData);
             Console.WriteLine("----Subscribe-------------");
@@ -71,6 +70,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 //Subscribe again because this page is disappeared, so our subscription is gone
                 MessagingCenter.Subscribe<RentalDetailPageViewModel, string>(this, "BookingData", AddRentalData);
+                MessagingCenter.Subscribe<RentalDetailPageViewModel, string>(this, "Error", OnErrorInLoadingData);
                 // After a return the data is reloaded, and the new "BookingData" message rebuilds
                 // both lists through AddRentalData.
                 _oModel.RentalDetails.Execute(null);
@@ -86,8 +86,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             //This page is disappeared, so unsubscribe it
             Console.WriteLine("----Unsubscribe-------------");
-            // Goes to 0 on the first disappearance and below 0 later, so any later appearance
-            // takes the resubscribe branch.
+            // Together with the increment made after each push, this keeps the count above zero
+            // while a linked page is on top, so the return takes the resubscribe branch.
             _subscriptionCount--;
         }
 
@@ -203,6 +203,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (lblController != null)
             {
                 Navigation.PushAsync(new TaskDetailPage(lblController.StyleId));
+                _subscriptionCount++;
                 _analytics.Track(EnumAnalytics.RentalDetailPage, "Linking redirection", "Rental to Task");
             }
         }
@@ -223,6 +224,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (lblController != null)
             {
                 Navigation.PushAsync(new BookingDetailPage(lblController.StyleId));
+                _subscriptionCount++;
                 _analytics.Track(EnumAnalytics.RentalDetailPage, "Linking redirection", "Rental to Booking");
             }
         }

@@ -181,13 +181,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (_view == Core.HomePage.TASKS && !_isFromUnAsssignedList)
             {
                 // This is a deferred query. Any() and the list view each enumerate it again, so
-                // the filter runs several times per keystroke. WorkType.WorkGroup is dereferenced
-                // without a null check.
+                // the filter runs several times per keystroke. A task without a work group is
+                // matched on its other fields.
                 var tasks = (from p in _taskList
                              where (!string.IsNullOrEmpty(p.WorkTypeName) && p.WorkTypeName.ToLower().Contains(keyword.ToLower().Trim())) ||
                                 (!string.IsNullOrEmpty(p.Origin) && p.Origin.ToLower().Contains(keyword.ToLower().Trim())) ||
                                 (!string.IsNullOrEmpty(p.FullName) && p.FullName.ToLower().Contains(keyword.ToLower().Trim())) ||
-                                (!string.IsNullOrEmpty(p.WorkType.WorkGroup.Name) && p.WorkType.WorkGroup.Name.ToLower().Contains(keyword.ToLower().Trim())) ||
+                                (!string.IsNullOrEmpty(p.WorkType?.WorkGroup?.Name) && p.WorkType.WorkGroup.Name.ToLower().Contains(keyword.ToLower().Trim())) ||
                                 (p.From != DateTime.MinValue && string.Format("{0:yyyy-MM-ddTHH:mm:ss}", p.From).ToLower().Contains(keyword.ToLower().Trim())) ||
                                 (p.Until != DateTime.MinValue && string.Format("{0:yyyy-MM-ddTHH:mm:ss}", p.Until).ToLower().Contains(keyword.ToLower().Trim())) ||
                                 (!string.IsNullOrEmpty(p.Comment) && p.Comment.ToLower().Contains(keyword.ToLower().Trim()))

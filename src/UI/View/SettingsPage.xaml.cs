@@ -544,11 +544,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             _flagGesture = false;
             // Every recognizer here shares this handler, so the sender's StyleId picks the action;
             // anything other than "language" or "defaultHome" opens the web-shop preferences page.
-            if ((sender as StackLayout).StyleId=="language")
+            if ((sender as Element).StyleId=="language")
             {
                 _oModel.LanguageBottomSheet.Execute(null);
             }
-            else if ((sender as StackLayout).StyleId == "defaultHome")
+            else if ((sender as Element).StyleId == "defaultHome")
             {
                 _oModel.HomeScreenSheet.Execute(null);
             }

@@ -152,11 +152,6 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 Console.WriteLine(e);
             }
-            // The unsubscribe and the decrement run even when the list update fails, because they
-            // sit outside the try.
-            MessagingCenter.Unsubscribe<TaskDetailPageViewModel, string>(this, "Done");
-            Console.WriteLine("----Unsubscribe-------------");
-            _subscriptionCount--;
         }
 
         /// <summary>
@@ -191,9 +186,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 // finally block below can run before this lambda does.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // The title count is updated only when comments exist. With zero comments it
-                    // keeps its previous text.
-                    if (_oModel.TaskDetail.Attachments.Count > 0)
+                    // The title count is updated only when comments exist. With zero comments, or
+                    // no comment list, it keeps its previous text.
+                    if (_oModel.TaskDetail.Attachments?.Count > 0)
                     {
                         stackCommentTitleTasks.Text = AppResource.Comments + " (" + _oModel.TaskDetail.Attachments.Count + ")";
                     }

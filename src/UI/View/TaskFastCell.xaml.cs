@@ -86,8 +86,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     EmployeeId = App.Employee.EmployeeId
                 };
 
-                // The request is synchronous, so the loader stays up until the server answers.
-                var response = ServiceManager.GetInstance().HttpRequest<TaskStatusResponse>(SoapMethod.SaveTaskStatus, request, HttpMethod.POST);
+                // The request runs off the UI thread, and the loader stays up until the server
+                // answers.
+                var response = await System.Threading.Tasks.Task.Run(() => ServiceManager.GetInstance().HttpRequest<TaskStatusResponse>(SoapMethod.SaveTaskStatus, request, HttpMethod.POST));
 
                 if (response != null && response.ValidationResult.IsValid)
                 {

@@ -60,13 +60,13 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             var workGroupData = JsonConvert.DeserializeObject<GetWorkGroupResponse>(
                 Convert.ToString(Properties.GetApplicationProperty("WorkGroups", true)));
 
-            // Keeps only the groups with a responsible whose EmployeeId contains the current
-            // employee's id. SelectMany yields a group once for every matching responsible, so the
-            // same Id can appear more than once.
+            // Keeps only the groups with a responsible whose EmployeeId is the current employee's
+            // id. SelectMany yields a group once for every matching responsible, so Distinct keeps
+            // each group once.
             var objFinalList = workGroupData.WorkGroups.SelectMany(
                 workGroup => workGroup.Responsibles.Where(
-                    responsibility => responsibility.EmployeeId.Contains(App.Employee.EmployeeId))
-                , (workGroup, responsibility) => workGroup).ToList();
+                    responsibility => responsibility.EmployeeId.Equals(App.Employee.EmployeeId))
+                , (workGroup, responsibility) => workGroup).Distinct().ToList();
 
             // The filtered list replaces the full one, and Apply saves this object under
             // "WorkGroups".
@@ -120,7 +120,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             var objFinalList = workGroupData.WorkGroups.SelectMany(
                 workGroup => workGroup.Responsibles.Where(
-                    responsibility => responsibility.EmployeeId.Contains(App.Employee.EmployeeId))
+                    responsibility => responsibility.EmployeeId.Equals(App.Employee.EmployeeId))
                 , (workGroup, responsibility) => workGroup).ToList();
 
             foreach (var workGroup in objFinalList)

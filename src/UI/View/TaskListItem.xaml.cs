@@ -82,10 +82,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                     Status = newStatus,
                     EmployeeId = App.Employee.EmployeeId
                 };
-                // The save call is synchronous and runs on the tap handler's thread while the
-                // loader is shown.
-                var response = ServiceManager.GetInstance().HttpRequest<TaskStatusResponse>(SoapMethod.SaveTaskStatus,
-                    request, HttpMethod.POST);
+                // The save call runs off the UI thread while the loader is shown.
+                var response = await System.Threading.Tasks.Task.Run(() => ServiceManager.GetInstance().HttpRequest<TaskStatusResponse>(SoapMethod.SaveTaskStatus,
+                    request, HttpMethod.POST));
                 if (response != null && response.ValidationResult.IsValid)
                 {
                     // _taskDetails is dereferenced here even though the lines above allow it to be

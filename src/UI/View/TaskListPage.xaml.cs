@@ -437,10 +437,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                             Constraint.RelativeToParent(parent => parent.Width),
                             Constraint.RelativeToParent(parent => parent.Height));
                         StackCalendar.Children.Add(relLayout);
-                        // The append branch continues from CurrentDate+7, which matches the end of
-                        // this range only when calCount is 7; with 30 the appended days would
-                        // repeat dates already shown.
-                        _lastDateLoaded = CurrentDate.AddDays(7);
+                        // The append branch continues from CurrentDate+calCount, the first day
+                        // after this range.
+                        _lastDateLoaded = CurrentDate.AddDays(calCount);
                         if (!Common.IsLastDayOfMonth(day)) continue;
                         StackCalendar.Children.Add(GetMonthLbl(day.AddDays(1).ToString("MMM", Common.GetCulturalInfo())));
                     }

@@ -63,11 +63,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             var workGroups = JsonConvert.DeserializeObject<GetWorkGroupResponse>(Convert.ToString(Properties.GetApplicationProperty("WorkGroupsUnAssigned", true)));
             var processData = new List<WorkGroup>();
 
-            // SelectMany yields a work group once for each matching responsible, so a group can
-            // appear more than once in processData. ListItem_OnItemTapped therefore updates every
-            // entry with the same Id.
+            // SelectMany yields a work group once for each matching responsible, so Distinct keeps
+            // each group once in processData.
             foreach (var workGroup in
-                workGroups.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Contains(App.Employee.EmployeeId)), (workGroup, responsibility) => workGroup))
+                workGroups.WorkGroups.SelectMany(workGroup => workGroup.Responsibles.Where(responsibility => responsibility.EmployeeId.Equals(App.Employee.EmployeeId)), (workGroup, responsibility) => workGroup).Distinct())
             {
                 processData.Add(workGroup);
             }

@@ -82,8 +82,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
         void AssignTask(object sender, System.EventArgs e)
         {
-            // The page listens for this message only from UnassignedTaskFastCell senders, so a
-            // send from this cell type reaches no subscriber there.
+            // The search page, which shows this cell, listens for this message from this cell type.
             MessagingCenter.Send(this, "ChangeAssignee", true);
         }
     }

@@ -38,7 +38,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             Device.OpenUri(new Uri("https://www.vendor.example/"));
         }
-        private void BtnUpdateNowOnClicked(object sender, EventArgs eventArgs)
+        private async void BtnUpdateNowOnClicked(object sender, EventArgs eventArgs)
         {
             btnUpdateNow.IsEnabled = false;
             btnUpdateNow.BackgroundColor = Color.White;
@@ -57,13 +57,30 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             var token = data[5].Replace("X-API-Token:", string.Empty).Trim();
             webClient.Headers.Add("accept", "application/json");
             webClient.Headers.Add("X-API-Token", token);
-            var appCenterReponse = webClient.DownloadString(url);
-            var obj = JsonConvert.DeserializeObject<AppCenterResponse>(appCenterReponse);
-            var downloadUrl = new Uri(obj.Download_url);
-            webClient = new System.Net.WebClient();
-            webClient.DownloadProgressChanged += ProgessChanged;
-            webClient.DownloadFileCompleted += Extract;
-            webClient.DownloadFileAsync(downloadUrl, path + "/" + ApkName);
+            try
+            {
+                var appCenterReponse = await webClient.DownloadStringTaskAsync(url);
+                var obj = JsonConvert.DeserializeObject<AppCenterResponse>(appCenterReponse);
+                var downloadUrl = new Uri(obj.Download_url);
+                webClient = new System.Net.WebClient();
+                webClient.DownloadProgressChanged += ProgessChanged;
+                webClient.DownloadFileCompleted += Extract;
+                webClient.DownloadFileAsync(downloadUrl, path + "/" + ApkName);
+            }
+            catch (WebException)
+            {
+                DownloadFailed();
+            }
+        }
+        /// <summary>
+        /// The release could not be fetched: the button is offered again, ready for another try.
+        /// </summary>
+        private void DownloadFailed()
+        {
+            btnUpdateNow.IsEnabled = true;
+            btnUpdateNow.ClearValue(BackgroundColorProperty);
+            btnUpdateNow.Text = AppResource.UpdateNow;
+            Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
         }
         private void ProgessChanged(object s, DownloadProgressChangedEventArgs e)
         {
@@ -71,6 +88,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         }
         private void Extract(object s, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                DownloadFailed();
+                return;
+            }
             btnUpdateNow.Text = AppResource.Installing;
             DependencyService.Get<IFireStoreRepository<FireStoreDocument>>().Install(ApkName);
         }

@@ -83,7 +83,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (content != null)
             {
                 // Sets the value that Disposing later writes back into TranslationY.
-                _defaultTranslationY = content.TranslationX;
+                _defaultTranslationY = content.TranslationY;
                 var topOffset = GetTopOffset(content, page);
                 // Slides up to the same top offset the content entered from, using the closing
                 // duration and easing.

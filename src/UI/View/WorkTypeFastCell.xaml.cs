@@ -21,10 +21,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 // Shown as code and name joined by a dash, for example "A1-Cleaning".
                 this.LblWorkTypeName.Text = item.Code + "-" + item.Name;
 
-                // With no work group the label is left unchanged, so a recycled cell can keep a
+                // With no work group the label is cleared, so a recycled cell does not keep a
                 // previous row's group name.
-                if (item.WorkGroup != null)
-                    this.LblWorkGroupName.Text = item.WorkGroup.Name;
+                this.LblWorkGroupName.Text = item.WorkGroup?.Name;
 
                 // Id and selected state as "id|1" or "id|0"; unselected rows show no image.
                 this.imgWorkTypeSelected.StyleId = item.Id + "|" + (item.IsSelected ? 1 : 0);

@@ -165,6 +165,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             catch (Exception e)
             {
                 Console.WriteLine("Exception in GetParticpantList");
+                // The tasks are still fetched, and that call hides the loader.
+                GetActiveDayTasks();
             }
 
         }

@@ -618,6 +618,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             if (!Common.IsNetworkAvailable())
             {
                 Common.ShowToast(AppResource.NoInternet, 2);
+                Common.DisplayLoader(false);
                 return;
             }
             Common.DisplayLoader(true);
@@ -664,6 +665,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             if (!Common.IsNetworkAvailable())
             {
                 Common.ShowToast(AppResource.NoInternet, 2);
+                Common.DisplayLoader(false);
                 return;
             }
             Common.DisplayLoader(true);
@@ -718,6 +720,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             if (!Common.IsNetworkAvailable())
             {
                 Common.ShowToast(AppResource.NoInternet, 2);
+                Common.DisplayLoader(false);
                 return;
             }
             Common.DisplayLoader(true);

@@ -32,7 +32,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
         {
             // Initialize Commands
             GroupRefreshList = new Command(RefreshData);
-            SavePlaceCommand = new Command(SavePlaces);
+            SavePlaceCommand = new Command(() => Task.Run(SavePlaces));
             GroupPlaces();
         }
 
@@ -82,8 +82,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             try
             {
                 var groupList = new ObservableCollection<GroupListPlaces>();
-                // The loader is hidden only on success. If an exception reaches the catch, it
-                // stays visible.
+                // The loader is hidden on success, and in the catch on failure.
                 Common.DisplayLoader(true);
                 // The network calls and storage run off the UI thread. PlaceList is assigned after
                 // the await so the bound list is replaced in one step.
@@ -96,10 +95,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
 				    var addedInfraList = new List<InfrastructureDetails>();
 						var infraList = JsonConvert.DeserializeObject<List<InfrastructureDetails>>(Convert.ToString(Properties.GetApplicationProperty("Infrastructures", false)));
 					    var placeList = JsonConvert.DeserializeObject<List<Place>>(Convert.ToString(Properties.GetApplicationProperty("Places", false)));
-					    // Grouping only happens when the server returned saved place ids; if that
-					    // call failed or there was no network, the list stays empty even though
-					    // stored places exist.
-					    if (_placeListFromBRIRITRO != null)
+					    // When the server's saved place ids could not be fetched (the call failed or
+					    // there was no network), the stored places are grouped with their stored
+					    // choice.
+					    if (placeList != null)
                     {
                         foreach (var place in placeList)
 						{
@@ -119,8 +118,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
 								{
 									// A place is checked only if the server's saved id list
 									// contains it. This replaces the IsShow value that was stored
-									// on the device.
-									data.IsShow = _placeListFromBRIRITRO.Contains(data.Id);
+									// on the device, when that list was fetched.
+									data.IsShow = _placeListFromBRIRITRO?.Contains(data.Id) ?? data.IsShow;
 									groupListPlaces.Add(data);
 								}
 								groupList.Add(groupListPlaces);
@@ -136,6 +135,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             catch (Exception ex)
             {
                 var error = ex.Message;
+                Common.DisplayLoader(false);
+                MessagingCenter.Send(this, "Done", string.Empty);
             }
         }
 
@@ -338,7 +339,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
 
         /// <summary>
         /// Sends the ids of all stored places marked IsShow as the user's choice. It needs
-        /// View.App.Employee to be set; otherwise the exception is swallowed.
+        /// View.App.Employee to be set; a failure is told to the user.
         /// </summary>
         void SavePlaces()
         {
@@ -373,6 +374,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             catch (Exception ex)
             {
                 var err = ex.Message;
+                Common.ShowToast(AppResource.ServiceIsNotAvailable, 2);
             }
         }
 

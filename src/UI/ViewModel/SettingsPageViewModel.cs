@@ -47,8 +47,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
             SetCurrency = CreateCurrencySheetCommand();
             SetSeparator = CreateSeparatorSheetCommand();
 
-            SaveNotificationSettingCommand = new Command(SaveNotificationSettings);
-            SavePlaceCommand = new Command(SavePlaces);
+            SaveNotificationSettingCommand = new Command(() => Task.Run(SaveNotificationSettings));
+            SavePlaceCommand = new Command(() => Task.Run(SavePlaces));
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.ViewModel
                     Convert.ToString(Properties.GetApplicationProperty(_isFromUnAssigned ? "WorkGroupsUnAssigned" : "WorkGroups", true)));
                 // Only the groups where the signed-in employee is among the responsibles.
                 workGroups = workGroupData.WorkGroups.Where(workGroup => workGroup.Responsibles.Any(
-                    responsibility => responsibility.EmployeeId.Contains(App.Employee.EmployeeId))).ToList();
+                    responsibility => responsibility.EmployeeId.Equals(App.Employee.EmployeeId))).ToList();
             }
 
             // A group listed under several matching responsibles is shown once. A new collection

@@ -243,9 +243,21 @@ namespace Android.App
 
         public PendingIntentFlags Flags { get; }
 
+        static readonly Dictionary<(int, Type, string), PendingIntent> Active = new Dictionary<(int, Type, string), PendingIntent>();
+
+        /// <summary>
+        /// The system keeps one PendingIntent per request code and intent (extras aside): asked again, it hands back
+        /// the one it holds, with the extras that one was made with, until a OneShot one has fired.
+        /// </summary>
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(intent, flags);
+            lock (Active)
+            {
+                var key = (requestCode, intent.Component, intent.Action);
+                if (Active.TryGetValue(key, out var existing) && !existing._sent)
+                    return existing;
+                return Active[key] = new PendingIntent(intent, flags);
+            }
         }
 
         /// <summary>Delivers the intent; a OneShot intent fires once.</summary>

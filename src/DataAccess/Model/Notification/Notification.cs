@@ -175,9 +175,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Notification
                 }
                 else
                 {
-                    // This uses TaskWorkType even for booking comments, while DisplayMessage3 uses
-                    // ReservationName for the same case.
-                    message = CreatedBy + AppResource.CommentedBooking + TaskWorkType + ".";
+                    // Booking comments name the booking, as DisplayMessage3 does.
+                    message = CreatedBy + AppResource.CommentedBooking + ReservationName + ".";
                 }
                 return message;
             }

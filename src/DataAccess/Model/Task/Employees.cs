@@ -29,10 +29,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task
         public string Email2 { get; set; }
 
         /// <summary>
-        /// With a Name whose First and Last are both empty, FullName trims to "" and Substring
-        /// throws.
+        /// A Name whose First and Last are both empty gives the first letter of UnknownUser.
         /// </summary>
-        public string InitialLetter => FullName.Trim().Substring(0, 1).ToUpper();
+        public string InitialLetter => (!string.IsNullOrWhiteSpace(FullName) ? FullName.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1)).ToUpper();
 
         public string CurvedBackgroundColor => Common.GetCircleColor(InitialLetter);
 
@@ -93,11 +92,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Task
         /// <summary>
         /// The phone slots are filled in order, skipping blanks: with only Phone3 set, PhoneNumber1
         /// and PhoneNumber2 both return Phone3, and the HasAtLeast flags decide which slots are
-        /// shown.
+        /// shown. With Phone1 blank, PhoneNumber2 is Phone3, as Phone2 fills the first slot.
         /// </summary>
         public string PhoneNumber1 => !string.IsNullOrWhiteSpace(Phone1) ? Phone1 : (!string.IsNullOrWhiteSpace(Phone2) ? Phone2 : Phone3);
 
-        public string PhoneNumber2 => !string.IsNullOrWhiteSpace(Phone2) ? Phone2 : Phone3;
+        public string PhoneNumber2 => !string.IsNullOrWhiteSpace(Phone1) && !string.IsNullOrWhiteSpace(Phone2) ? Phone2 : Phone3;
 
         public string PhoneNumber3 => Phone3;
 

@@ -66,7 +66,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.TaskComment
         /// <summary>
         /// Assumes the trimmed name or resource text is not empty, or Substring throws.
         /// </summary>
-        public string NameInitial => !string.IsNullOrEmpty(FullName) ? FullName.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1);
+        public string NameInitial => !string.IsNullOrWhiteSpace(FullName) ? FullName.Trim().Substring(0, 1) : AppResource.UnknownUser.Trim().Substring(0, 1);
 
         public string ProfileCircleColor => Common.GetCircleColor(NameInitial);
 

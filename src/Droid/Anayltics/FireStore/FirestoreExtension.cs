@@ -59,6 +59,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid.Anayltics.FireStore
                 {
                     var title = key.First().ToString().ToUpper() + key.Substring(1, key.Length - 1);
                     System.Reflection.PropertyInfo prop = typeof(T).GetProperty(title);
+                    // A field with no matching property is skipped, so the fields after it are
+                    // still read.
+                    if (prop == null) continue;
                     var type = prop.PropertyType;
                     bool isArray = key == "wsdl_versions";
                     if (isArray)
