@@ -144,6 +144,19 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					ServiceManager.GetInstance().BaseUrl = EntryWebShopUrl.Text;
 					string oldWebShopId = Convert.ToString(Core.Properties.GetApplicationProperty("WEBSHOPID", true));
 					string oldPassword = Convert.ToString(Core.Properties.GetApplicationProperty("WEBPASSWORD", true));
+					// The service goes back to the URL it used before the request, and the stored ID
+					// and password to the values read before it. A rollback of these only happens
+					// when an earlier ID existed, so on a first setup the rejected values stay
+					// stored.
+					void RollBack()
+					{
+						ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
+						if (oldWebShopId != string.Empty)
+						{
+							Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
+							Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
+						}
+					}
 					Core.Properties.SetApplicationProperty("WEBSHOPID", EntryWebShopId.Text, true);
 					Core.Properties.SetApplicationProperty("WEBPASSWORD", EntryWebPassword.Text, true);
 					try
@@ -154,19 +167,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 						var response = await Task.Run(() => ValidateService());
 						if (response == null || !response.Success)
 						{
-							// The service goes back to the URL it used before the request.
-							ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
-							// Rolls the stored ID and password back to the values read before the
-							// request. A rollback only happens when an earlier ID existed, so on a
-							// first setup the rejected values stay stored.
-							if (oldWebShopId != string.Empty)
-							{
-								Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
-							}
-							if (oldWebShopId != string.Empty)
-							{
-								Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
-							}
+							RollBack();
 							Core.Common.DisplayLoader(false);
 							Core.Common.ShowToast(response != null ? response.Message : AppResource.ServiceIsNotAvailable);
 						}
@@ -184,13 +185,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 								var responseConfiguration = await Task.Run(() => GetConfiguration());
 								if (responseConfiguration == null || !responseConfiguration.Success)
 								{
-									// Rolled back as when the check fails.
-									ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
-									if (oldWebShopId != string.Empty)
-									{
-										Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
-										Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
-									}
+									RollBack();
 									Core.Common.DisplayLoader(false);
 									Core.Common.ShowToast(responseConfiguration != null ? responseConfiguration.Message : AppResource.ServiceIsNotAvailable);
 									return;
@@ -209,13 +204,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
 							if(response.Result.TaskFlowVersion != null && !response.Result.TaskFlowVersion.Equals("1.6.0.0"))
 							{
-								// Rolled back as when the check fails.
-								ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
-								if (oldWebShopId != string.Empty)
-								{
-									Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
-									Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
-								}
+								RollBack();
 								Core.Common.ShowToast(AppResource.APIDoesNotMatch, 3);
 								Core.Common.DisplayLoader(false);
 								return;
@@ -275,9 +264,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 					{
 						// The service URL, the shop ID and the password are restored when an
 						// exception is thrown.
-						ServiceManager.GetInstance().BaseUrl = oldBaseUrl;
-						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBSHOPID", oldWebShopId, true);
-						if (oldWebShopId != string.Empty) Core.Properties.SetApplicationProperty("WEBPASSWORD", oldPassword, true);
+						RollBack();
 						Logger.Log("Error in ValidateService : ", ex);
 						Core.Common.DisplayLoader(false);
 						Core.Common.ShowToast(AppResource.ServiceIsNotAvailable);

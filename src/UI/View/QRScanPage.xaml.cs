@@ -127,10 +127,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                         GetCardResponse objCardResponse = null;
                         // Analysing stops while the card is looked up, so further frames do not
                         // send more requests.
-                        if (_scanner != null)
-                        {
-                            _scanner.IsAnalyzing = false;
-                        }
+                        _scanner.IsAnalyzing = false;
                         // The raw scanned text is sent as the card key; the request runs off the
                         // main thread.
                         objCardResponse = await Task.Run(() => ServiceManager.GetInstance().HttpRequest<GetCardResponse>(SoapMethod.GetCard, null, Core.HttpMethod.GET, result.Text));
