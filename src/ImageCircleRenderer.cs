@@ -25,7 +25,7 @@ namespace BELLERA.BRIRITRO.TaskFlow
             {
                 // Below API 18, drawing is forced into a software layer before DrawChild clips to
                 // a path.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 18)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.JellyBeanMr2)
                     SetLayerType(Android.Views.LayerType.Software, null);
             }
         }

@@ -179,8 +179,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core {
             string serializeObject = JsonConvert.SerializeObject(source);
             // Copies through a JSON round trip, so only members Newtonsoft.Json serializes are
             // carried over, and the result shares no references with the source.
-            T objDoNotuse = JsonConvert.DeserializeObject<T>(serializeObject);
-            return objDoNotuse;
+            return JsonConvert.DeserializeObject<T>(serializeObject);
 
         }
 

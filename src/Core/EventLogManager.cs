@@ -16,8 +16,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
     /// </summary>
     public sealed class EventLogManager
     {
-        private static string _eVENT_LOG_FILE_PATH = "/TaskFlow/EventLogs";
-        public static string EVENT_LOG_FILE_PATH { get => _eVENT_LOG_FILE_PATH; set => _eVENT_LOG_FILE_PATH = value; }
+        private static string _eventLogFilePath = "/TaskFlow/EventLogs";
+        public static string EVENT_LOG_FILE_PATH { get => _eventLogFilePath; set => _eventLogFilePath = value; }
 
         private EventLogManager()
         {

@@ -42,12 +42,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         }
 
         /// <summary>
-        /// Gets the notification not unread.
+        /// Gets the unread notifications.
         /// </summary>
-        /// <returns>The notification not unread.</returns>
-        public Task<List<Notification>> GetNotificationNotUnreadAsync()
+        /// <returns>The unread notifications.</returns>
+        public Task<List<Notification>> GetUnreadNotificationsAsync()
         {
-            // Despite the name, this selects unread rows (isRead = 0).
             return _database.QueryAsync<Notification>("SELECT * FROM [Notification] WHERE [isRead] = 0");
         }
 
@@ -166,10 +165,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.Core
         }
 
         /// <summary>
-        /// True only when unread rows exist, so a table that exists but holds no unread rows
-        /// reports false.
+        /// True when unread rows exist.
         /// </summary>
-        private bool TableExists()
+        private bool HasUnreadNotifications()
         {
             Task<List<Notification>> unreadList = _database.QueryAsync<Notification>("SELECT id FROM [Notification] WHERE [isRead] = 0");
             if (unreadList.Result.Count > 0)

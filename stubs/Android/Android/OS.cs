@@ -25,6 +25,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        JellyBeanMr2 = 18,
         Lollipop = 21,
         M = 23,
         O = 26,

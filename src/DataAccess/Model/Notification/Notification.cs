@@ -88,9 +88,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.DataAccess.Model.Notification
                     // Letters map cyclically onto nine colours, e.g. 'K' gives position 10 and 10
                     // % 9 selects entry 1. A character before 'A' gives a negative remainder and
                     // GetValue throws, and CircleColors needs at least nine members.
-                    var selectdColor = arr.GetValue(Convert.ToInt32(position % 9)).ToString();
-                    var Mymodel = (CircleColors)Enum.Parse(typeof(CircleColors), selectdColor ?? CircleColors.Green.GetDescription(), true);
-                    return Mymodel.GetDescription();
+                    var selectdColor = arr.GetValue(position % 9).ToString();
+                    var circleColor = (CircleColors)Enum.Parse(typeof(CircleColors), selectdColor ?? CircleColors.Green.GetDescription(), true);
+                    return circleColor.GetDescription();
                 }
                 else
                 {
