@@ -95,7 +95,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SetCustomKey("com.google.firebase.crashlytics.mapping_file_id", "1.0");
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SetUserId("Android");
             Firebase.Crashlytics.FirebaseCrashlytics.Instance.SendUnsentReports();
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26 && !PackageManager.CanRequestPackageInstalls())
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O && !PackageManager.CanRequestPackageInstalls())
             {
                 StartActivity(new Intent(Android.Provider.Settings.ActionManageUnknownAppSources,
                       Android.Net.Uri.Parse("package:" + Android.App.Application.Context.PackageName)));
@@ -110,7 +110,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid
                 this.SetValuesFromIntent(this.Intent);
             }
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.Visible;
 
@@ -297,7 +297,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.Droid
 
         private void CreateNotificationChannel()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 // Notification channels are new in API 26 (and not a part of the
                 // support library). There is no need to create a notification

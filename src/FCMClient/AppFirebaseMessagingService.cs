@@ -70,7 +70,7 @@ namespace FCMClient
             var notificationManager = NotificationManagerCompat.From(this);
             var builder = new NotificationCompat.Builder(this, BELLERA.BRIRITRO.TaskFlow.Droid.MainActivity.CHANNEL_ID);
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 builder.SetColor((int)Color.ParseColor("#1097d9"));
                 builder.SetSmallIcon(Resource.Drawable.ic_notification);

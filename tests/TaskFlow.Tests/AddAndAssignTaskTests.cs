@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>J12 (add or edit a task with the wizard) and J13 (unassigned tasks, assigning an employee).</summary>
+    /// <summary>Adding or editing a task with the wizard, and unassigned tasks with assigning an employee.</summary>
     public class AddAndAssignTaskTests
     {
         static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>Bookings: the day list with its filters (J14), booking detail (J15), rental detail (J16), and the
-    /// booking search and calendar (J9, J10).</summary>
+    /// <summary>Bookings: the day list with its filters, booking detail, rental detail, and the booking search and
+    /// calendar.</summary>
     public class BookingTests
     {
         const string Badminton = "b0a7c3e1-0001-4f00-9a00-000000000001";

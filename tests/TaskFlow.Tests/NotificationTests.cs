@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>Notifications: the pull into SQLite (J21), the list (J20) and push messages (J28, J29's intents).</summary>
+    /// <summary>Notifications: the pull into SQLite, the list, and push messages with the intents they open.</summary>
     public class NotificationTests
     {
         const string Inspection = "c2d1e7a0-0003-4b7e-8f00-000000000003";

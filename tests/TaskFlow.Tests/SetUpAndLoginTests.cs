@@ -2,7 +2,7 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>Set-up, sign-in, the main menu, change password, sign out and resume (jobs J1-J5, J23, J26, J29).</summary>
+    /// <summary>Set-up, sign-in, the main menu, change password, sign out and resume.</summary>
     public class SetUpAndLoginTests
     {
         /// <summary>Signs in on a new install and leaves the first-run app tour for the home page.</summary>

@@ -3,8 +3,8 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>Settings and its PIN, switches, home screen, language, currency and tracing log (J22, J30); About (J25);
-    /// app tour and help (J24).</summary>
+    /// <summary>Settings and its PIN, switches, home screen, language, currency and tracing log; About; app tour and
+    /// help.</summary>
     public class SettingsTests
     {
         const string DefaultHomeToast = "toast: Change the default home screen in the settings.";

@@ -4,8 +4,7 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>The task list of a day (J6), marking done (J7), filter (J8), search (J9), calendar (J10) and task detail
-    /// (J11). Seed: anna's own "Inspection" today 10:00 (created in the app) and "Repair" tomorrow 09:00 (rental R-1002);
+    /// <summary>The task list of a day, marking done, filter, search, calendar and task detail. Seed: anna's own "Inspection" today 10:00 (created in the app) and "Repair" tomorrow 09:00 (rental R-1002);
     /// with "my tasks" off she also sees Bart's "Repair" today 08:00 (booking RES-24101) of her Maintenance group.</summary>
     public class TaskTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TaskFlow.Tests
 {
-    /// <summary>J27 latest-version gate, server version gate and update offer; J30 analytics and crash keys.</summary>
+    /// <summary>Latest-version gate, server version gate and update offer; analytics and crash keys.</summary>
     public class VersionAndAnalyticsTests
     {
         static string Update(string url, string type, int code = 2, string updatefor = "a", string wsdl = "4.2.0") =>
