@@ -139,9 +139,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         /// </summary>
         public void Reset(object sender, EventArgs e)
         {
-            Properties.SetApplicationProperty("TaskStatusFilter", Convert.ToString(0));
-            Properties.SetApplicationProperty("TaskLinkFilter", Convert.ToString(0));
-            Properties.SetApplicationProperty("TaskTimeSort", Convert.ToString(0));
+            Properties.SetApplicationProperty("TaskStatusFilter", Convert.ToString((int)TaskStatusFilter.All));
+            Properties.SetApplicationProperty("TaskLinkFilter", Convert.ToString((int)TaskLinkFilter.All));
+            Properties.SetApplicationProperty("TaskTimeSort", Convert.ToString((int)TaskTimeSort.Ascending));
             Properties.SetApplicationProperty("TaskLinkBooking", 1);
             Properties.SetApplicationProperty("TaskLinkRental", 1);
             Properties.SetApplicationProperty("TaskLinkOther", 1);
@@ -153,18 +153,18 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // ascending is not already checked.
             TgrRadio_Tapped(stackRdTaskSortAsc, null);
             imageChkTaskTodo.Source = "icn_checked.png";
-            stackChkTaskTodo.StyleId = Convert.ToString(1);
+            stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskComplete.Source = "icn_checked.png";
-            stackChkTaskComplete.StyleId = Convert.ToString(1);
+            stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskBooking.Source = "icn_checked.png";
-            stackChkTaskBooking.StyleId = Convert.ToString(1);
+            stackChkTaskBooking.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskRental.Source = "icn_checked.png";
-            stackChkTaskRental.StyleId = Convert.ToString(1);
+            stackChkTaskRental.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskOthers.Source = "icn_checked.png";
-            stackChkTaskOthers.StyleId = Convert.ToString(1);
+            stackChkTaskOthers.StyleId = Convert.ToString((int)Number.One);
             // StyleId is forced to "0" so that the toggle below turns My Tasks on. The same call
             // also updates the image, sets _shouldReloadData and records the analytics event.
-            stackChkMyTask.StyleId = Convert.ToString(0);
+            stackChkMyTask.StyleId = Convert.ToString((int)Number.Zero);
             MyTask_Tapped(stackChkMyTask, null);
 
             // Re-reads the stored groups, so the page afterwards holds every stored group rather
@@ -211,23 +211,23 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             switch (taskStatus)
             {
                 case TaskStatusFilter.All:
-                    stackChkTaskComplete.StyleId = Convert.ToString(1);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskComplete.Source = "icn_checked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(1);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskTodo.Source = "icn_checked.png";
                     break;
 
                 case TaskStatusFilter.Todo:
-                    stackChkTaskComplete.StyleId = Convert.ToString(0);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.Zero);
                     imageChkTaskComplete.Source = "icn_unchecked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(1);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskTodo.Source = "icn_checked.png";
                     break;
 
                 case TaskStatusFilter.Completed:
-                    stackChkTaskComplete.StyleId = Convert.ToString(1);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskComplete.Source = "icn_checked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(0);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.Zero);
                     imageChkTaskTodo.Source = "icn_unchecked.png";
                     break;
 
@@ -257,16 +257,16 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 case TaskTimeSort.Ascending:
                     imageRdTaskSortAsc.Source = "icn_check.png";
-                    imageRdTaskSortAsc.StyleId = Convert.ToString(1);
+                    imageRdTaskSortAsc.StyleId = Convert.ToString((int)Number.One);
                     imageRdTaskSortDes.Source = null;
-                    imageRdTaskSortDes.StyleId = Convert.ToString(0);
+                    imageRdTaskSortDes.StyleId = Convert.ToString((int)Number.Zero);
                     break;
 
                 case TaskTimeSort.Descedning:
                     imageRdTaskSortAsc.Source = null;
-                    imageRdTaskSortAsc.StyleId = Convert.ToString(0);
+                    imageRdTaskSortAsc.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdTaskSortDes.Source = "icn_check.png";
-                    imageRdTaskSortDes.StyleId = Convert.ToString(1);
+                    imageRdTaskSortDes.StyleId = Convert.ToString((int)Number.One);
                     break;
             }
         }
@@ -283,19 +283,19 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             // Tapping the option that is already checked does nothing, so exactly one option stays
             // checked.
-            if (radio.StyleId == "Asc" && imageAsc.StyleId == Convert.ToString(0))
+            if (radio.StyleId == "Asc" && imageAsc.StyleId == Convert.ToString((int)Number.Zero))
             {
                 imageAsc.Source = "icn_check.png";
-                imageAsc.StyleId = Convert.ToString(1);
+                imageAsc.StyleId = Convert.ToString((int)Number.One);
                 imageDes.Source = null;
-                imageDes.StyleId = Convert.ToString(0);
+                imageDes.StyleId = Convert.ToString((int)Number.Zero);
             }
-            else if (radio.StyleId == "Des" && imageDes.StyleId == Convert.ToString(0))
+            else if (radio.StyleId == "Des" && imageDes.StyleId == Convert.ToString((int)Number.Zero))
             {
                 imageAsc.Source = null;
-                imageAsc.StyleId = Convert.ToString(0);
+                imageAsc.StyleId = Convert.ToString((int)Number.Zero);
                 imageDes.Source = "icn_check.png";
-                imageDes.StyleId = Convert.ToString(1);
+                imageDes.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
@@ -303,11 +303,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             StackLayout check = sender as StackLayout;
 
-            if ((check == stackChkTaskTodo && stackChkTaskComplete.StyleId == Convert.ToString(0))
-                || (check == stackChkTaskComplete && stackChkTaskTodo.StyleId == Convert.ToString(0))
-                || (check == stackChkTaskBooking && stackChkTaskOthers.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(0))
-                || (check == stackChkTaskOthers && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskBooking.StyleId == Convert.ToString(0))
-                || (check == stackChkTaskRental && stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0)))
+            if ((check == stackChkTaskTodo && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero))
+                || (check == stackChkTaskComplete && stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero))
+                || (check == stackChkTaskBooking && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero))
+                || (check == stackChkTaskOthers && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero))
+                || (check == stackChkTaskRental && stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero)))
             {
                 Common.ShowToast(AppResource.AtleastOneOptionMustBeSelected, 2);
             }
@@ -316,15 +316,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 // Assumes the Image is the second child of the tapped StackLayout.
                 var image = (sender as StackLayout).Children[1] as Image;
 
-                if (check.StyleId == Convert.ToString(1))
+                if (check.StyleId == Convert.ToString((int)Number.One))
                 {
                     image.Source = "icn_unchecked.png";
-                    check.StyleId = Convert.ToString(0);
+                    check.StyleId = Convert.ToString((int)Number.Zero);
                 }
                 else
                 {
                     image.Source = "icn_checked.png";
-                    check.StyleId = Convert.ToString(1);
+                    check.StyleId = Convert.ToString((int)Number.One);
                 }
             }
         }
@@ -336,18 +336,18 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             StackLayout check = sender as StackLayout;
             var image = (sender as StackLayout).Children[1] as Image;
-            if (check.StyleId == Convert.ToString(1))
+            if (check.StyleId == Convert.ToString((int)Number.One))
             {
                 image.Source = "icn_unchecked.png";
-                check.StyleId = Convert.ToString(0);
+                check.StyleId = Convert.ToString((int)Number.Zero);
             }
             else
             {
                 image.Source = "icn_checked.png";
-                check.StyleId = Convert.ToString(1);
+                check.StyleId = Convert.ToString((int)Number.One);
             }
             _shouldReloadData = true;
-            _analytics.Track(EnumAnalytics.TaskFilterPage, "Show my task", check.StyleId == Convert.ToString(1) ? "yes" : "no");
+            _analytics.Track(EnumAnalytics.TaskFilterPage, "Show my task", check.StyleId == Convert.ToString((int)Number.One) ? "yes" : "no");
         }
 
         private void ButtonApply_OnClicked(object sender, EventArgs e)
@@ -358,28 +358,28 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             // Both statuses checked maps to All. Both unchecked also maps to All, which the tap
             // rules only allow if the stored state was already that way.
-            if ((stackChkTaskTodo.StyleId == Convert.ToString(1) && stackChkTaskComplete.StyleId == Convert.ToString(1))
-                || (stackChkTaskTodo.StyleId == Convert.ToString(0) && stackChkTaskComplete.StyleId == Convert.ToString(0)))
+            if ((stackChkTaskTodo.StyleId == Convert.ToString((int)Number.One) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.One))
+                || (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero)))
                 taskStatus = TaskStatusFilter.All;
-            else if (stackChkTaskTodo.StyleId == Convert.ToString(1) && stackChkTaskComplete.StyleId == Convert.ToString(0))
+            else if (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.One) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero))
                 taskStatus = TaskStatusFilter.Todo;
-            else if (stackChkTaskTodo.StyleId == Convert.ToString(0) && stackChkTaskComplete.StyleId == Convert.ToString(1))
+            else if (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.One))
                 taskStatus = TaskStatusFilter.Completed;
 
             // Only a single checked link type gives a specific filter. All three checked or all
             // three unchecked maps to All. Any pair falls through and keeps the All default set
             // above.
-            if ((stackChkTaskBooking.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(1) && stackChkTaskOthers.StyleId == Convert.ToString(1))
-                || (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0)))
+            if ((stackChkTaskBooking.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.One) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.One))
+                || (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero)))
                 taskLink = TaskLinkFilter.All;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero))
                 taskLink = TaskLinkFilter.Bookings;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(1) && stackChkTaskOthers.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.One) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero))
                 taskLink = TaskLinkFilter.Rentals;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero))
                 taskLink = TaskLinkFilter.Others;
 
-            if (imageRdTaskSortAsc.StyleId == Convert.ToString(1))
+            if (imageRdTaskSortAsc.StyleId == Convert.ToString((int)Number.One))
                 taskSorting = TaskTimeSort.Ascending;
             else
                 taskSorting = TaskTimeSort.Descedning;

@@ -101,9 +101,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         /// </summary>
         public void Reset(object sender, EventArgs e)
         {
-            Properties.SetApplicationProperty("TaskStatusFilterUnAssigned", Convert.ToString(0), false);
-            Properties.SetApplicationProperty("TaskLinkFilterUnAssigned", Convert.ToString(0), false);
-            Properties.SetApplicationProperty("TaskTimeSortUnAssigned", Convert.ToString(0), false);
+            Properties.SetApplicationProperty("TaskStatusFilterUnAssigned", Convert.ToString((int)TaskStatusFilter.All), false);
+            Properties.SetApplicationProperty("TaskLinkFilterUnAssigned", Convert.ToString((int)TaskLinkFilter.All), false);
+            Properties.SetApplicationProperty("TaskTimeSortUnAssigned", Convert.ToString((int)TaskTimeSort.Ascending), false);
             Properties.SetApplicationProperty("TaskLinkBookingUnAssigned", 1, false);
             Properties.SetApplicationProperty("TaskLinkRentalUnAssigned", 1, false);
             Properties.SetApplicationProperty("TaskLinkOtherUnAssigned", 1, false);
@@ -115,15 +115,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // changes.
             TgrRadio_Tapped(stackRdTaskSortAsc, null);
             imageChkTaskTodo.Source = "icn_checked.png";
-            stackChkTaskTodo.StyleId = Convert.ToString(1);
+            stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskComplete.Source = "icn_checked.png";
-            stackChkTaskComplete.StyleId = Convert.ToString(1);
+            stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskBooking.Source = "icn_checked.png";
-            stackChkTaskBooking.StyleId = Convert.ToString(1);
+            stackChkTaskBooking.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskRental.Source = "icn_checked.png";
-            stackChkTaskRental.StyleId = Convert.ToString(1);
+            stackChkTaskRental.StyleId = Convert.ToString((int)Number.One);
             imageChkTaskOthers.Source = "icn_checked.png";
-            stackChkTaskOthers.StyleId = Convert.ToString(1);
+            stackChkTaskOthers.StyleId = Convert.ToString((int)Number.One);
             LblFromTime.Text = string.Format("{0:dd/MM/yyyy hh:mm tt}", DateTime.Today);
             LblToTime.Text = string.Format("{0:dd/MM/yyyy hh:mm tt}", DateTime.Today.AddDays(1).AddSeconds(-1));
             // Writes the work groups back to storage at once with all of them shown, unlike Apply,
@@ -169,21 +169,21 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             switch (statusfilter)
             {
                 case TaskStatusFilter.All:
-                    stackChkTaskComplete.StyleId = Convert.ToString(1);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskComplete.Source = "icn_checked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(1);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskTodo.Source = "icn_checked.png";
                     break;
                 case TaskStatusFilter.Todo:
-                    stackChkTaskComplete.StyleId = Convert.ToString(0);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.Zero);
                     imageChkTaskComplete.Source = "icn_unchecked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(1);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskTodo.Source = "icn_checked.png";
                     break;
                 case TaskStatusFilter.Completed:
-                    stackChkTaskComplete.StyleId = Convert.ToString(1);
+                    stackChkTaskComplete.StyleId = Convert.ToString((int)Number.One);
                     imageChkTaskComplete.Source = "icn_checked.png";
-                    stackChkTaskTodo.StyleId = Convert.ToString(0);
+                    stackChkTaskTodo.StyleId = Convert.ToString((int)Number.Zero);
                     imageChkTaskTodo.Source = "icn_unchecked.png";
                     break;
                 // Confirmed and Refused leave the two status boxes as the XAML defines them.
@@ -207,15 +207,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 case TaskTimeSort.Ascending:
                     imageRdTaskSortAsc.Source = "icn_check.png";
-                    imageRdTaskSortAsc.StyleId = Convert.ToString(1);
+                    imageRdTaskSortAsc.StyleId = Convert.ToString((int)Number.One);
                     imageRdTaskSortDes.Source = null;
-                    imageRdTaskSortDes.StyleId = Convert.ToString(0);
+                    imageRdTaskSortDes.StyleId = Convert.ToString((int)Number.Zero);
                     break;
                 case TaskTimeSort.Descedning:
                     imageRdTaskSortAsc.Source = null;
-                    imageRdTaskSortAsc.StyleId = Convert.ToString(0);
+                    imageRdTaskSortAsc.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdTaskSortDes.Source = "icn_check.png";
-                    imageRdTaskSortDes.StyleId = Convert.ToString(1);
+                    imageRdTaskSortDes.StyleId = Convert.ToString((int)Number.One);
                     break;
             }
 
@@ -258,30 +258,30 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             Image radioDes = null;
             radioAsc = stackRdTaskSortAsc.Children[1] as Image;
             radioDes = stackRdTaskSortDes.Children[1] as Image;
-            if (stackRadio.StyleId == "Asc" && radioAsc.StyleId == Convert.ToString(0))
+            if (stackRadio.StyleId == "Asc" && radioAsc.StyleId == Convert.ToString((int)Number.Zero))
             {
                 radioAsc.Source = "icn_check.png";
-                radioAsc.StyleId = Convert.ToString(1);
+                radioAsc.StyleId = Convert.ToString((int)Number.One);
                 radioDes.Source = null;
-                radioDes.StyleId = Convert.ToString(0);
+                radioDes.StyleId = Convert.ToString((int)Number.Zero);
             }
-            else if (stackRadio.StyleId == "Des" && radioDes.StyleId == Convert.ToString(0))
+            else if (stackRadio.StyleId == "Des" && radioDes.StyleId == Convert.ToString((int)Number.Zero))
             {
                 radioAsc.Source = null;
-                radioAsc.StyleId = Convert.ToString(0);
+                radioAsc.StyleId = Convert.ToString((int)Number.Zero);
                 radioDes.Source = "icn_check.png";
-                radioDes.StyleId = Convert.ToString(1);
+                radioDes.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
         private void TgrCheckBox_Tapped(object sender, EventArgs e)
         {
             var stackCheckBox = sender as StackLayout;
-            if ((stackCheckBox == stackChkTaskTodo && stackChkTaskComplete.StyleId == Convert.ToString(0))
-                || (stackCheckBox == stackChkTaskComplete && stackChkTaskTodo.StyleId == Convert.ToString(0))
-                || (stackCheckBox == stackChkTaskBooking && stackChkTaskOthers.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(0))
-                || (stackCheckBox == stackChkTaskOthers && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskBooking.StyleId == Convert.ToString(0))
-                || (stackCheckBox == stackChkTaskRental && stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0)))
+            if ((stackCheckBox == stackChkTaskTodo && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero))
+                || (stackCheckBox == stackChkTaskComplete && stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero))
+                || (stackCheckBox == stackChkTaskBooking && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero))
+                || (stackCheckBox == stackChkTaskOthers && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero))
+                || (stackCheckBox == stackChkTaskRental && stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero)))
             {
                 Common.ShowToast(AppResource.AtleastOneOptionMustBeSelected, 2);
             }
@@ -289,15 +289,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 // Each check-box stack must have its image at Children[1].
                 var imageCheck = (sender as StackLayout).Children[1] as Image;
-                if (stackCheckBox.StyleId == Convert.ToString(1))
+                if (stackCheckBox.StyleId == Convert.ToString((int)Number.One))
                 {
                     imageCheck.Source = "icn_unchecked.png";
-                    stackCheckBox.StyleId = Convert.ToString(0);
+                    stackCheckBox.StyleId = Convert.ToString((int)Number.Zero);
                 }
                 else
                 {
                     imageCheck.Source = "icn_checked.png";
-                    stackCheckBox.StyleId = Convert.ToString(1);
+                    stackCheckBox.StyleId = Convert.ToString((int)Number.One);
                 }
             }
         }
@@ -314,28 +314,28 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             // Both status boxes unchecked is treated as All. Taps cannot produce that state, but a
             // stored state can.
-            if (stackChkTaskTodo.StyleId == Convert.ToString(1) && stackChkTaskComplete.StyleId == Convert.ToString(1) ||
-                (stackChkTaskTodo.StyleId == Convert.ToString(0) && stackChkTaskComplete.StyleId == Convert.ToString(0)))
+            if (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.One) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.One) ||
+                (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero)))
                 statusfilter = TaskStatusFilter.All;
-            else if (stackChkTaskTodo.StyleId == Convert.ToString(1) && stackChkTaskComplete.StyleId == Convert.ToString(0))
+            else if (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.One) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.Zero))
                 statusfilter = TaskStatusFilter.Todo;
-            else if (stackChkTaskTodo.StyleId == Convert.ToString(0) && stackChkTaskComplete.StyleId == Convert.ToString(1))
+            else if (stackChkTaskTodo.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskComplete.StyleId == Convert.ToString((int)Number.One))
                 statusfilter = TaskStatusFilter.Completed;
 
             // Any mix of two link boxes matches no branch and leaves linkfilter at All. The three
             // separate flags saved below keep the exact choice.
-            if (stackChkTaskBooking.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(1) && stackChkTaskOthers.StyleId == Convert.ToString(1) ||
-                (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0)))
+            if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.One) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.One) ||
+                (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero)))
                 linkfilter = TaskLinkFilter.All;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero))
                 linkfilter = TaskLinkFilter.Bookings;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskRental.StyleId == Convert.ToString(1) && stackChkTaskOthers.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.One) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.Zero))
                 linkfilter = TaskLinkFilter.Rentals;
-            else if (stackChkTaskBooking.StyleId == Convert.ToString(0) && stackChkTaskOthers.StyleId == Convert.ToString(1) && stackChkTaskRental.StyleId == Convert.ToString(0))
+            else if (stackChkTaskBooking.StyleId == Convert.ToString((int)Number.Zero) && stackChkTaskOthers.StyleId == Convert.ToString((int)Number.One) && stackChkTaskRental.StyleId == Convert.ToString((int)Number.Zero))
                 linkfilter = TaskLinkFilter.Others;
 
             // Anything other than ascending flagged "1" counts as descending.
-            if (imageRdTaskSortAsc.StyleId == Convert.ToString(1))
+            if (imageRdTaskSortAsc.StyleId == Convert.ToString((int)Number.One))
                 tasktimesort = TaskTimeSort.Ascending;
             else
                 tasktimesort = TaskTimeSort.Descedning;
