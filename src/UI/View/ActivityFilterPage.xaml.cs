@@ -258,9 +258,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             ActivityLocationSort locationSort = ActivityLocationSort.Ascending;
             ActivityLinkFilter linkFilter = ActivityLinkFilter.All;
 
-            timeSort = (ActivityTimeSort)(imageRdActivityTimeSortAsc.StyleId == Convert.ToString((int)Number.One) ? (int)ActivityTimeSort.Newest : (int)ActivityTimeSort.Oldest);
-            locationSort = (ActivityLocationSort)(imageRdActivityAZSortAsc.StyleId == Convert.ToString((int)Number.One) ? (int)ActivityLocationSort.Ascending : (int)ActivityLocationSort.Descedning);
-            linkFilter = (ActivityLinkFilter)(switchChkActivityLinked.StyleId == Number.One.GetDescription() ? (int)ActivityLinkFilter.Linked : (int)ActivityLinkFilter.All);
+            timeSort = imageRdActivityTimeSortAsc.StyleId == Convert.ToString((int)Number.One) ? ActivityTimeSort.Newest : ActivityTimeSort.Oldest;
+            locationSort = imageRdActivityAZSortAsc.StyleId == Convert.ToString((int)Number.One) ? ActivityLocationSort.Ascending : ActivityLocationSort.Descedning;
+            linkFilter = switchChkActivityLinked.StyleId == Number.One.GetDescription() ? ActivityLinkFilter.Linked : ActivityLinkFilter.All;
 
             Properties.SetApplicationProperty("ActivityTimeSort", Convert.ToString((int)timeSort));
             Properties.SetApplicationProperty("ActivityLocationSort", Convert.ToString((int)locationSort));

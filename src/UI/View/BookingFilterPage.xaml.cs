@@ -77,12 +77,12 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         /// </summary>
         public void Reset(object sender, EventArgs e)
         {
-            Core.Properties.SetApplicationProperty("BookingTimeSort", Convert.ToString(0));
-            Core.Properties.SetApplicationProperty("BookingInfrastructureSort", Convert.ToString(0));
-            Core.Properties.SetApplicationProperty("BookingLinkFilter", Convert.ToString(0));
-            Core.Properties.SetApplicationProperty("OptionalBooking", Convert.ToString(0));
-            Core.Properties.SetApplicationProperty("BookingDisplay", Convert.ToString(0));
-            Core.Properties.SetApplicationProperty("ActivityDisplay", Convert.ToString(0));
+            Core.Properties.SetApplicationProperty("BookingTimeSort", Convert.ToString((int)BookingTimeSort.Newest));
+            Core.Properties.SetApplicationProperty("BookingInfrastructureSort", Convert.ToString((int)BookingInfrastructureSort.Ascending));
+            Core.Properties.SetApplicationProperty("BookingLinkFilter", Convert.ToString((int)BookingLinkFilter.All));
+            Core.Properties.SetApplicationProperty("OptionalBooking", Convert.ToString((int)ShowOptionalBooking.Yes));
+            Core.Properties.SetApplicationProperty("BookingDisplay", Convert.ToString((int)BookingDisplay.Activity));
+            Core.Properties.SetApplicationProperty("ActivityDisplay", Convert.ToString((int)ActivityDisplay.Description));
 
             // The ascending rows are passed as senders, so both sort groups select their ascending
             // option. Nothing changes in a group where ascending is already selected.
@@ -92,8 +92,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // Each switch is set to the opposite of the state it should end in, because the tap
             // handlers below toggle it. Linked goes from "1" to "0" (unchecked, All) and optional
             // goes from "0" to "1" (checked, Yes).
-            switchChkBookingLinked.StyleId = Convert.ToString(1);
-            switchChkOptionalBooking.StyleId = Convert.ToString(0);
+            switchChkBookingLinked.StyleId = Convert.ToString((int)Number.One);
+            switchChkOptionalBooking.StyleId = Convert.ToString((int)Number.Zero);
 
             TgrCheckTapped(switchChkBookingLinked, null);
             // This also marks the list page for a full data reload, because the optional-booking
@@ -155,15 +155,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 imageRdBookingActivityDesc.Source = "icn_check.png";
                 imageRdBookingActivityCode.Source = null;
-                imageRdBookingActivityDesc.StyleId = Convert.ToString(1);
-                imageRdBookingActivityCode.StyleId = Convert.ToString(0);
+                imageRdBookingActivityDesc.StyleId = Convert.ToString((int)Number.One);
+                imageRdBookingActivityCode.StyleId = Convert.ToString((int)Number.Zero);
             }
             else
             {
                 imageRdBookingActivityCode.Source = "icn_check.png";
                 imageRdBookingActivityDesc.Source = null;
-                imageRdBookingActivityDesc.StyleId = Convert.ToString(0);
-                imageRdBookingActivityCode.StyleId = Convert.ToString(1);
+                imageRdBookingActivityDesc.StyleId = Convert.ToString((int)Number.Zero);
+                imageRdBookingActivityCode.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
@@ -178,8 +178,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 imageRdBookingActivity.Source = "icn_check.png";
                 imageRdBookingCustomer.Source = null;
-                imageRdBookingActivity.StyleId = Convert.ToString(1);
-                imageRdBookingCustomer.StyleId = Convert.ToString(0);
+                imageRdBookingActivity.StyleId = Convert.ToString((int)Number.One);
+                imageRdBookingCustomer.StyleId = Convert.ToString((int)Number.Zero);
                 LayActivityDisplay.IsVisible = true;
             }
             else
@@ -187,8 +187,8 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 imageRdBookingCustomer.Source = "icn_check.png";
                 imageRdBookingActivity.Source = null;
                 LayActivityDisplay.IsVisible = false;
-                imageRdBookingActivity.StyleId = Convert.ToString(0);
-                imageRdBookingCustomer.StyleId = Convert.ToString(1);
+                imageRdBookingActivity.StyleId = Convert.ToString((int)Number.Zero);
+                imageRdBookingCustomer.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
@@ -214,15 +214,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             switch (bookingTimeSort)
             {
                 case BookingTimeSort.Newest:
-                    imageRdBookingTimeSortAsc.StyleId = Convert.ToString(1);
+                    imageRdBookingTimeSortAsc.StyleId = Convert.ToString((int)Number.One);
                     imageRdBookingTimeSortAsc.Source = "icn_check.png";
-                    imageRdBookingTimeSortDes.StyleId = Convert.ToString(0);
+                    imageRdBookingTimeSortDes.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdBookingTimeSortDes.Source = null;
                     break;
                 case BookingTimeSort.Oldest:
-                    imageRdBookingTimeSortAsc.StyleId = Convert.ToString(0);
+                    imageRdBookingTimeSortAsc.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdBookingTimeSortAsc.Source = null;
-                    imageRdBookingTimeSortDes.StyleId = Convert.ToString(1);
+                    imageRdBookingTimeSortDes.StyleId = Convert.ToString((int)Number.One);
                     imageRdBookingTimeSortDes.Source = "icn_check.png";
                     break;
             }
@@ -230,15 +230,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             switch (bookingInfrastructureSort)
             {
                 case BookingInfrastructureSort.Ascending:
-                    imageRdBookingAZSortAsc.StyleId = Convert.ToString(1);
+                    imageRdBookingAZSortAsc.StyleId = Convert.ToString((int)Number.One);
                     imageRdBookingAZSortAsc.Source = "icn_check.png";
-                    imageRdBookingAZSortDes.StyleId = Convert.ToString(0);
+                    imageRdBookingAZSortDes.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdBookingAZSortDes.Source = null;
                     break;
                 case BookingInfrastructureSort.Descedning:
-                    imageRdBookingAZSortAsc.StyleId = Convert.ToString(0);
+                    imageRdBookingAZSortAsc.StyleId = Convert.ToString((int)Number.Zero);
                     imageRdBookingAZSortAsc.Source = null;
-                    imageRdBookingAZSortDes.StyleId = Convert.ToString(1);
+                    imageRdBookingAZSortDes.StyleId = Convert.ToString((int)Number.One);
                     imageRdBookingAZSortDes.Source = "icn_check.png";
                     break;
             }
@@ -313,15 +313,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         private void TgrCheckTapped(object sender, EventArgs e)
         {
             var currentVew = sender as Image;
-            if (currentVew.StyleId == Convert.ToString(1))
+            if (currentVew.StyleId == Convert.ToString((int)Number.One))
             {
                 currentVew.Source = "icn_unchecked.png";
-                currentVew.StyleId = Convert.ToString(0);
+                currentVew.StyleId = Convert.ToString((int)Number.Zero);
             }
             else
             {
                 currentVew.Source = "icn_checked.png";
-                currentVew.StyleId = Convert.ToString(1);
+                currentVew.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
@@ -332,15 +332,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         private void TgrOptionalBookingTapped(object sender, EventArgs e)
         {
             var currentVew = sender as Image;
-            if (currentVew.StyleId == Convert.ToString(1))
+            if (currentVew.StyleId == Convert.ToString((int)Number.One))
             {
                 currentVew.Source = "icn_unchecked.png";
-                currentVew.StyleId = Convert.ToString(0);
+                currentVew.StyleId = Convert.ToString((int)Number.Zero);
             }
             else
             {
                 currentVew.Source = "icn_checked.png";
-                currentVew.StyleId = Convert.ToString(1);
+                currentVew.StyleId = Convert.ToString((int)Number.One);
             }
 
             var optionPage = (BookingListPage)Navigation.NavigationStack[0];
@@ -370,19 +370,19 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             // A sender outside both sort groups leaves asc and dec null, so only the four
             // registered rows may call this.
-            if (currentView.StyleId == "Asc" && asc.StyleId == Convert.ToString(0))
+            if (currentView.StyleId == "Asc" && asc.StyleId == Convert.ToString((int)Number.Zero))
             {
                 asc.Source = "icn_check.png";
-                asc.StyleId = Convert.ToString(1);
+                asc.StyleId = Convert.ToString((int)Number.One);
                 dec.Source = null;
-                dec.StyleId = Convert.ToString(0);
+                dec.StyleId = Convert.ToString((int)Number.Zero);
             }
-            else if (currentView.StyleId == "Des" && dec.StyleId == Convert.ToString(0))
+            else if (currentView.StyleId == "Des" && dec.StyleId == Convert.ToString((int)Number.Zero))
             {
                 asc.Source = null;
-                asc.StyleId = Convert.ToString(0);
+                asc.StyleId = Convert.ToString((int)Number.Zero);
                 dec.Source = "icn_check.png";
-                dec.StyleId = Convert.ToString(1);
+                dec.StyleId = Convert.ToString((int)Number.One);
             }
         }
 
@@ -400,15 +400,15 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             else
             {
                 var imgRadio = (sender as StackLayout).Children[1] as Image;
-                if (currentView.StyleId == Convert.ToString(1))
+                if (currentView.StyleId == Convert.ToString((int)Number.One))
                 {
                     imgRadio.Source = "icn_unchecked.png";
-                    currentView.StyleId = Convert.ToString(0);
+                    currentView.StyleId = Convert.ToString((int)Number.Zero);
                 }
                 else
                 {
                     imgRadio.Source = "icn_checked.png";
-                    currentView.StyleId = Convert.ToString(1);
+                    currentView.StyleId = Convert.ToString((int)Number.One);
                 }
             }
         }
@@ -426,10 +426,10 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
 
             // If the "Asc" time image is not marked "1", the result is Oldest. Applying with no
             // marker set gives Oldest, and for the name sort it gives Descedning.
-            bookingTimeSort = imageRdBookingTimeSortAsc.StyleId == Convert.ToString(1)
+            bookingTimeSort = imageRdBookingTimeSortAsc.StyleId == Convert.ToString((int)Number.One)
                 ? BookingTimeSort.Newest
                 : BookingTimeSort.Oldest;
-            bookingInfrastructureSort = imageRdBookingAZSortAsc.StyleId == Convert.ToString(1)
+            bookingInfrastructureSort = imageRdBookingAZSortAsc.StyleId == Convert.ToString((int)Number.One)
                 ? BookingInfrastructureSort.Ascending
                 : BookingInfrastructureSort.Descedning;
             bookingLinkFilter = switchChkBookingLinked.StyleId == Number.One.GetDescription()

@@ -71,16 +71,16 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             string infraId = imgSelect.StyleId.Split('|')[0];
             // The flag is compared as the text "1"; any other value counts as unchecked and
             // becomes checked.
-            if (imgSelect.StyleId.Split('|')[1] == Convert.ToString(1))
+            if (imgSelect.StyleId.Split('|')[1] == Convert.ToString((int)Number.One))
             {
                 imgSelect.Source = "ic_check_box_outline_blank.png";
-                imgSelect.StyleId = infraId + "|" + Convert.ToString(0);
+                imgSelect.StyleId = infraId + "|" + Convert.ToString((int)Number.Zero);
                 this._infrastructureDetails.IsShow = false;
             }
             else
             {
                 imgSelect.Source = "ic_check_box.png";
-                imgSelect.StyleId = infraId + "|" + Convert.ToString(1);
+                imgSelect.StyleId = infraId + "|" + Convert.ToString((int)Number.One);
                 this._infrastructureDetails.IsShow = true;
             }
             // Listeners receive the new "id|flag" after the toggle, matching IsShow.

@@ -56,16 +56,16 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             string placeId = imgPlace.StyleId.Split('|')[0];
             // The state is read from the StyleId rather than from the model, so the icon, the
             // StyleId and IsShow must be kept in step.
-            if (imgPlace.StyleId.Split('|')[1] == Convert.ToString(1))
+            if (imgPlace.StyleId.Split('|')[1] == Convert.ToString((int)Core.Number.One))
             {
                 imgPlace.Source = "icn_unchecked.png";
-                imgPlace.StyleId = placeId + "|" + Convert.ToString(0);
+                imgPlace.StyleId = placeId + "|" + Convert.ToString((int)Core.Number.Zero);
                 _placeDetails.IsShow = false;
             }
             else
             {
                 imgPlace.Source = "icn_checked.png";
-                imgPlace.StyleId = placeId + "|" + Convert.ToString(1);
+                imgPlace.StyleId = placeId + "|" + Convert.ToString((int)Core.Number.One);
                 _placeDetails.IsShow = true;
             }
             // Listeners get the new "id|state" text, for example "7|0" after unticking.

@@ -80,7 +80,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     // The child at index 1 of each row grid is taken to be the check image; a
                     // StyleId of "1" means checked. The row grid's own StyleId holds the place id.
-                    if ((((child as Grid).Children[1]) as Image).StyleId == Convert.ToString(1))
+                    if ((((child as Grid).Children[1]) as Image).StyleId == Convert.ToString((int)Number.One))
                     {
                         var place = _placeList.Where(p => p.Id == ((child as Grid).StyleId));
                         foreach (var item in place)
@@ -168,7 +168,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 string infraId = null;
                 // The message has the form "id|state", where state "1" means show and anything
                 // else means hide. A message without '|' throws at index 1 and is swallowed below.
-                if (newStatus.Split('|')[1] == Convert.ToString(1))
+                if (newStatus.Split('|')[1] == Convert.ToString((int)Number.One))
                 {
                     var place = _placeList.Where(p => p.Id == placeId);
                     foreach (var item in place)
@@ -204,7 +204,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             try
             {
                 string infraId = newStatus.Split('|')[0];
-                if (newStatus.Split('|')[1] == Convert.ToString(1))
+                if (newStatus.Split('|')[1] == Convert.ToString((int)Number.One))
                 {
                     var infra = _infraList.Where(p => p.Id == infraId);
                     foreach (var item in infra)
