@@ -206,8 +206,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // The amount is written with the invariant culture, so its decimal point is a dot.
             if (amount.ToString(System.Globalization.CultureInfo.InvariantCulture).Contains('.'))
             {
-                double num = Math.Truncate(amount);
-                amtToshow = symbol + string.Format("{0:#,0}", num);
+                amtToshow = symbol + string.Format("{0:#,0}", Math.Truncate(amount));
             }
             else
             {

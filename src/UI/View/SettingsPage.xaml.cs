@@ -200,7 +200,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
         {
             var img = sender as Image;
             Common.DisplayLoader(true);
-            if (img.StyleId == Convert.ToString(1))
+            if (img.StyleId == Convert.ToString((int)Number.One))
             {
                 // Activities cannot be hidden while they are the default home screen, so the box
                 // stays checked and the loader is closed before returning.
@@ -212,7 +212,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 }
                 Properties.SetApplicationProperty(Constant.SHOW_ACTIVITIES, false, false);
                 img.Source = "icn_unchecked.png";
-                img.StyleId = Convert.ToString(0);
+                img.StyleId = Convert.ToString((int)Number.Zero);
                 // The default home row hides only when neither activities nor bookings are shown,
                 // because it offers a choice only between shown screens.
                 if (!Convert.ToBoolean(Properties.GetApplicationProperty(Constant.ShowBooking, false)))
@@ -226,7 +226,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 Properties.SetApplicationProperty(Constant.SHOW_ACTIVITIES, true, false);
                 img.Source = "icn_checked.png";
-                img.StyleId = Convert.ToString(1);
+                img.StyleId = Convert.ToString((int)Number.One);
                 defaultHome.IsVisible = true;
                 if (App.EventLogManager.IsStartTracingEvents)
                     App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "showActivities | true");
@@ -252,7 +252,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             // StyleId "1" marks the box as checked, so isChanged is true when bookings are being
             // switched on and false when they are being switched off.
-            var isChanged = imageChkChangeHome.StyleId != Convert.ToString(1);
+            var isChanged = imageChkChangeHome.StyleId != Convert.ToString((int)Number.One);
             // Bookings cannot be hidden while they are the default home screen; the user gets a
             // toast and nothing is stored.
             if (!isChanged && Convert.ToString(Properties.GetApplicationProperty("HOMESCREEN", false)).Equals(HomePage.BOOKINGS.ToString()))
@@ -294,21 +294,21 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 UpdatePlaceList();
                 
                 imageChkChangeHome.Source = "icn_checked.png";
-                imageChkChangeHome.StyleId = Convert.ToString(1);
+                imageChkChangeHome.StyleId = Convert.ToString((int)Number.One);
                 defaultHome.IsVisible = true;
                 if (App.EventLogManager.IsStartTracingEvents)
                     App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "ShowBookings | true");
                 bookingCommentNoti.GestureRecognizers.Add(_tgrNotiCheck);
                 bookingNoti.GestureRecognizers.Add(_tgrNotiCheck);
                 imageBookingNoti.Source = "icn_checked.png";
-                imageBookingNoti.StyleId = Convert.ToString(1);
+                imageBookingNoti.StyleId = Convert.ToString((int)Number.One);
                 imageBookingCommentNoti.Source = "icn_checked.png";
-                imageBookingCommentNoti.StyleId = Convert.ToString(1);
+                imageBookingCommentNoti.StyleId = Convert.ToString((int)Number.One);
             }
             else
             {
                 imageChkChangeHome.Source = "icn_unchecked.png";
-                imageChkChangeHome.StyleId = Convert.ToString(0);
+                imageChkChangeHome.StyleId = Convert.ToString((int)Number.Zero);
                 if (App.EventLogManager.IsStartTracingEvents)
                     App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "ShowBookings | false");
                 if (!Convert.ToBoolean(Properties.GetApplicationProperty(Constant.SHOW_ACTIVITIES, false)))
@@ -319,9 +319,9 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 bookingCommentNoti.GestureRecognizers.Clear();
                 bookingNoti.GestureRecognizers.Clear();
                  imageBookingNoti.Source = "icn_unchecked.png";
-                imageBookingNoti.StyleId = Convert.ToString(0);
+                imageBookingNoti.StyleId = Convert.ToString((int)Number.Zero);
                 imageBookingCommentNoti.Source = "icn_unchecked.png";
-                imageBookingCommentNoti.StyleId = Convert.ToString(0);
+                imageBookingCommentNoti.StyleId = Convert.ToString((int)Number.Zero);
             }
             // Runs last so the notification checkboxes reflect the stored flags and override the
             // checked state set above.
@@ -338,11 +338,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // The flag is stored as true before permission is known; AskPermission sets it back to
             // false if storage access is refused.
             var img = sender as Image;
-            if (img.StyleId == Convert.ToString(1))
+            if (img.StyleId == Convert.ToString((int)Number.One))
             {
                 Properties.SetApplicationProperty(Constant.AppTracing, false, false);
                 img.Source = "icn_unchecked.png";
-                img.StyleId = Convert.ToString(0);
+                img.StyleId = Convert.ToString((int)Number.Zero);
                 App.EventLogManager.StopTracking();
                 AppTracingPath.IsVisible = false;
             }
@@ -350,7 +350,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             {
                 Properties.SetApplicationProperty(Constant.AppTracing, true, false);
                 img.Source = "icn_checked.png";
-                img.StyleId = Convert.ToString(1);
+                img.StyleId = Convert.ToString((int)Number.One);
                 // Tracing starts only once storage permission is granted, either already or after
                 // the request.
                 await CheckStoragePermission();
@@ -408,11 +408,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             // once, and then logs the change.
             if (stack.StyleId.Equals(Constant.TaskNoti))
             {
-				if (img.StyleId == Convert.ToString(1))
+				if (img.StyleId == Convert.ToString((int)Number.One))
                 {
                     Properties.SetApplicationProperty(Constant.TaskNoti, false, false);
                     img.Source = "icn_unchecked.png";
-                    img.StyleId = Convert.ToString(0);
+                    img.StyleId = Convert.ToString((int)Number.Zero);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "TaskNotification | false");
@@ -422,7 +422,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     Properties.SetApplicationProperty(Constant.TaskNoti, true, false);
                     img.Source = "icn_checked.png";
-                    img.StyleId = Convert.ToString(1);
+                    img.StyleId = Convert.ToString((int)Number.One);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "TaskNotification | true");
@@ -432,11 +432,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             else if (stack.StyleId.Equals(Constant.BookingNoti))
             {
-                if (img.StyleId == Convert.ToString(1))
+                if (img.StyleId == Convert.ToString((int)Number.One))
                 {
                     Properties.SetApplicationProperty(Constant.BookingNoti, false, false);
                     img.Source = "icn_unchecked.png";
-                    img.StyleId = Convert.ToString(0);
+                    img.StyleId = Convert.ToString((int)Number.Zero);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "BookingNotification | false");
@@ -446,7 +446,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     Properties.SetApplicationProperty(Constant.BookingNoti, true, false);
                     img.Source = "icn_checked.png";
-                    img.StyleId = Convert.ToString(1);
+                    img.StyleId = Convert.ToString((int)Number.One);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "BookingNotification | true");
@@ -455,11 +455,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             else if (stack.StyleId.Equals(Constant.TaskCommentNoti))
             {
-                if (img.StyleId == Convert.ToString(1))
+                if (img.StyleId == Convert.ToString((int)Number.One))
                 {
                     Properties.SetApplicationProperty(Constant.TaskCommentNoti, false, false);
                     img.Source = "icn_unchecked.png";
-                    img.StyleId = Convert.ToString(0);
+                    img.StyleId = Convert.ToString((int)Number.Zero);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "TaskCommentNotification | false");
@@ -469,7 +469,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     Properties.SetApplicationProperty(Constant.TaskCommentNoti, true, false);
                     img.Source = "icn_checked.png";
-                    img.StyleId = Convert.ToString(1);
+                    img.StyleId = Convert.ToString((int)Number.One);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "TaskCommentNotification | true");
@@ -479,11 +479,11 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             }
             else if (stack.StyleId.Equals(Constant.BookingCommentNoti))
             {
-                if (img.StyleId == Convert.ToString(1))
+                if (img.StyleId == Convert.ToString((int)Number.One))
                 {
                     Properties.SetApplicationProperty(Constant.BookingCommentNoti, false, false);
                     img.Source = "icn_unchecked.png";
-                    img.StyleId = Convert.ToString(0);
+                    img.StyleId = Convert.ToString((int)Number.Zero);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "BookingCommentNotification | false");
@@ -493,7 +493,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 {
                     Properties.SetApplicationProperty(Constant.BookingCommentNoti, true, false);
                     img.Source = "icn_checked.png";
-                    img.StyleId = Convert.ToString(1);
+                    img.StyleId = Convert.ToString((int)Number.One);
                     _oModel.SaveNotificationSettingCommand.Execute(null);
                     if (App.EventLogManager.IsStartTracingEvents)
                         App.EventLogManager.AddLog(TracingEvent.SETTING_CHANGED, "BookingCommentNotification | true");
@@ -656,23 +656,23 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (Convert.ToBoolean(Properties.GetApplicationProperty(Constant.TaskNoti, false)))
             {
                 imageTaskNoti.Source = "icn_checked.png";
-                imageTaskNoti.StyleId = Convert.ToString(1);
+                imageTaskNoti.StyleId = Convert.ToString((int)Number.One);
             }
             else
             {
                 imageTaskNoti.Source = "icn_unchecked.png";
-                imageTaskNoti.StyleId = Convert.ToString(0);
+                imageTaskNoti.StyleId = Convert.ToString((int)Number.Zero);
 
             }
             if (Convert.ToBoolean(Properties.GetApplicationProperty(Constant.TaskCommentNoti, false)))
             {
                 imageTaskCommentNoti.Source = "icn_checked.png";
-                imageTaskCommentNoti.StyleId = Convert.ToString(1);
+                imageTaskCommentNoti.StyleId = Convert.ToString((int)Number.One);
             }
             else
             {
                 imageTaskCommentNoti.Source = "icn_unchecked.png";
-                imageTaskCommentNoti.StyleId = Convert.ToString(0);
+                imageTaskCommentNoti.StyleId = Convert.ToString((int)Number.Zero);
 
             }
 
@@ -681,24 +681,24 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (Convert.ToBoolean(Properties.GetApplicationProperty(Constant.ShowBooking, false)) && Convert.ToBoolean(Properties.GetApplicationProperty(Constant.BookingNoti, false)))
             {
                 imageBookingNoti.Source = "icn_checked.png";
-                imageBookingNoti.StyleId = Convert.ToString(1);
+                imageBookingNoti.StyleId = Convert.ToString((int)Number.One);
             }
             else
             {
                 imageBookingNoti.Source = "icn_unchecked.png";
-                imageBookingNoti.StyleId = Convert.ToString(0);
+                imageBookingNoti.StyleId = Convert.ToString((int)Number.Zero);
 
             }
 
             if (Convert.ToBoolean(Properties.GetApplicationProperty(Constant.ShowBooking, false)) && Convert.ToBoolean(Properties.GetApplicationProperty(Constant.BookingCommentNoti, false)))
             {
                 imageBookingCommentNoti.Source = "icn_checked.png";
-                imageBookingCommentNoti.StyleId = Convert.ToString(1);
+                imageBookingCommentNoti.StyleId = Convert.ToString((int)Number.One);
             }
             else
             {
                 imageBookingCommentNoti.Source = "icn_unchecked.png";
-                imageBookingCommentNoti.StyleId = Convert.ToString(0);
+                imageBookingCommentNoti.StyleId = Convert.ToString((int)Number.Zero);
                 // The comment-notification image is disabled only while bookings are hidden.
                 imageBookingCommentNoti.IsEnabled = Convert.ToBoolean(Properties.GetApplicationProperty(Constant.ShowBooking, false));
             }
@@ -709,7 +709,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             if (Convert.ToBoolean(Properties.GetApplicationProperty(Constant.AppTracing, false)))
             {
                 imageAppTracing.Source = "icn_checked.png";
-                imageAppTracing.StyleId = Convert.ToString(1);
+                imageAppTracing.StyleId = Convert.ToString((int)Number.One);
                 // The label shows the file name built from today's date, not the stored tracing
                 // path.
                 AppTracingPath.Text = "Taskflow_" + Constant.BUILD_VERSION + "_" + DateTime.Now.ToString("dd-MM-yyyy") + ".txt";
@@ -718,7 +718,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
             else
             {
                 imageAppTracing.Source = "icn_unchecked.png";
-                imageAppTracing.StyleId = Convert.ToString(0);
+                imageAppTracing.StyleId = Convert.ToString((int)Number.Zero);
                 AppTracingPath.IsVisible = false;
             }
         }
@@ -749,7 +749,7 @@ namespace BELLERA.BRIRITRO.TaskFlow.UI.View
                 // is stopped, so the screen matches the stored setting.
                 Properties.SetApplicationProperty(Constant.AppTracing, false, false);
                 imageAppTracing.Source = "icn_unchecked.png";
-                imageAppTracing.StyleId = Convert.ToString(0);
+                imageAppTracing.StyleId = Convert.ToString((int)Number.Zero);
                 App.EventLogManager.StopTracking();
                 AppTracingPath.IsVisible = false;
             }
